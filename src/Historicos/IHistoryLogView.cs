@@ -1,0 +1,7 @@
+namespace PrincipalLibrary.Historicos
+{
+    public interface IHistoryLogView
+    {
+        HistoricoViewListInfo GetHistoryLogViewListInfo();
+    }
+}

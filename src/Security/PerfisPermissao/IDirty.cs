@@ -1,0 +1,7 @@
+namespace PrincipalLibrary.Security.PerfisPermissao
+{
+	public interface IDirty
+	{
+		bool IsDirty { get;}
+	}
+}
