@@ -12,11 +12,11 @@ using Csla.Validation;
 using CoreLibrary.Connector;
 using System.Threading.Tasks;
 using CoreLibrary;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using System.Data;
 using ReplicacaoLibrary;
-using TalberiaCsla;
-using TalberiaCsla.HistoryLogging;
+using OtimizaCsla;
+using OtimizaCsla.HistoryLogging;
 using System.Diagnostics;
 
 namespace PrincipalLibrary.Historicos

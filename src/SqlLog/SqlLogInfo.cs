@@ -2,7 +2,7 @@ using System;
 using System.Web.Configuration;
 using CoreLibrary.Business;
 using CoreLibrary.Connector;
-using TalberiaCsla;
+using OtimizaCsla;
 using SecurityLibrary;
 using CoreLibrary.Exceptions;
 using Csla.Data;

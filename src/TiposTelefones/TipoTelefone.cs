@@ -6,9 +6,9 @@ using Csla.Validation;
 using System.Data.SqlClient;
 using Csla.Data;
 using System.Data;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using Mensagens;
-using TalberiaCsla;
+using OtimizaCsla;
 using PrincipalLibrary.Historicos;
 
 namespace PrincipalLibrary.TiposTelefones

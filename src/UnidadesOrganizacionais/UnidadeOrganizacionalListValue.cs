@@ -1,6 +1,6 @@
 using System;
 
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 
 using Csla;
 using Csla.Data;

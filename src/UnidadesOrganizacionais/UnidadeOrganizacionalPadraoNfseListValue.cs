@@ -5,8 +5,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
     using Csla;
     using Csla.Serialization;
 
-    using TalberiaCoreSF;
-    using TalberiaCoreSF.Linq;
+    using OtimizaCoreSF;
 
     using CoreLibrary;
     using CoreLibrary.Config;

@@ -3,8 +3,8 @@ using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
 using CoreLibrary;
-using TalberiaCsla;
-using TalberiaCoreSF;
+using OtimizaCsla;
+using OtimizaCoreSF;
 using Csla;
 using Csla.Data;
 using Csla.Validation;
@@ -1163,7 +1163,7 @@ namespace PrincipalLibrary.WebServiceLogs
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
 
             return mensagem;
@@ -1180,7 +1180,7 @@ namespace PrincipalLibrary.WebServiceLogs
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref mensagem);
             }
 
             return mensagem;
@@ -1203,7 +1203,7 @@ namespace PrincipalLibrary.WebServiceLogs
             {
                 mensagem = new Mensagem(
                                     string.Format(
-                                        TalberiaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
+                                        OtimizaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
                 return mensagem;
             }
 
@@ -1213,7 +1213,7 @@ namespace PrincipalLibrary.WebServiceLogs
                 {
                     mensagem = new Mensagem(
                                 string.Format(
-                                TalberiaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                                OtimizaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
                     return mensagem;
                 }
 
@@ -1224,7 +1224,7 @@ namespace PrincipalLibrary.WebServiceLogs
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref mensagem);
             }
 
             return mensagem;
@@ -1264,7 +1264,7 @@ namespace PrincipalLibrary.WebServiceLogs
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref mensagem);
             }
 
             return mensagem;

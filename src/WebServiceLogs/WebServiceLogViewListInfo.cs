@@ -6,11 +6,11 @@ using Csla;
 using CoreLibrary;
 using CoreLibrary.Business;
 using CoreLibrary.Connector;
-using TalberiaCsla;
+using OtimizaCsla;
 using Csla.Data;
 using Csla.Validation;
 using System.ComponentModel;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using Mensagens;
 
 namespace PrincipalLibrary.WebServiceLogs

@@ -8,8 +8,8 @@ using Csla.Data;
 using Csla.Security;
 using Csla.Validation;
 using CoreLibrary;
-using TalberiaCsla;
-using TalberiaCoreSF;
+using OtimizaCsla;
+using OtimizaCoreSF;
 using PrincipalLibrary.Historicos;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.DescricoesAdicionais

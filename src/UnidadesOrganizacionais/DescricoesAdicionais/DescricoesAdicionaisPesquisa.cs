@@ -6,8 +6,8 @@ using System.Data.SqlClient;
 using Csla;
 using Csla.Data;
 using Csla.Security;
-using TalberiaCoreSF;
-using TalberiaCsla;
+using OtimizaCoreSF;
+using OtimizaCsla;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.DescricoesAdicionais
 {

@@ -1,7 +1,7 @@
 using System;
 using Csla;
 using Csla.Data;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.DescricoesAdicionais
 {

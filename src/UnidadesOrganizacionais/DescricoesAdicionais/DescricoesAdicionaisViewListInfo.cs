@@ -1,11 +1,11 @@
 using System;
 using System.Data;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using CoreLibrary;
 using Csla.Data;
 using Csla;
 using Mensagens;
-using TalberiaCsla;
+using OtimizaCsla;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.DescricoesAdicionais
 {

@@ -8,8 +8,8 @@ using Csla.Data;
 using Csla.Validation;
 using CoreLibrary;
 using Mensagens;
-using TalberiaCoreSF;
-using TalberiaCsla;
+using OtimizaCoreSF;
+using OtimizaCsla;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 {

@@ -3,7 +3,7 @@ using System.Text;
 using Csla;
 using Csla.Data;
 using CoreLibrary;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 {
@@ -119,7 +119,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 
 		#region Exception Block
 
-		public static TalberiaCoreSF.Mensagem TryGet( out EmpresaCnaeListValue businessObject )
+		public static OtimizaCoreSF.Mensagem TryGet( out EmpresaCnaeListValue businessObject )
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -129,13 +129,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGet( string initialValue, Guid unidadeOrganizacionalId, out EmpresaCnaeListValue businessObject )
+		public static OtimizaCoreSF.Mensagem TryGet( string initialValue, Guid unidadeOrganizacionalId, out EmpresaCnaeListValue businessObject )
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -145,13 +145,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGet( string initialValue, Guid unidadeOrganizacionalId, Guid empresaCnaeId, out EmpresaCnaeListValue businessObject )
+		public static OtimizaCoreSF.Mensagem TryGet( string initialValue, Guid unidadeOrganizacionalId, Guid empresaCnaeId, out EmpresaCnaeListValue businessObject )
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -161,7 +161,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
 			}
 
 			return erro;

@@ -2,7 +2,7 @@ using System;
 using CoreLibrary;
 using Csla;
 using Csla.Data;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 {
@@ -104,7 +104,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 
 		#region Exception Block
 
-		public static TalberiaCoreSF.Mensagem TryGet( out EmpresaCnaeListValueNfse businessObject )
+		public static OtimizaCoreSF.Mensagem TryGet( out EmpresaCnaeListValueNfse businessObject )
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -114,13 +114,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGet(string initialValue, Guid unidadeOrganizacionalId, int codCnae, string codCnaeDescricao,  out EmpresaCnaeListValueNfse businessObject)
+		public static OtimizaCoreSF.Mensagem TryGet(string initialValue, Guid unidadeOrganizacionalId, int codCnae, string codCnaeDescricao,  out EmpresaCnaeListValueNfse businessObject)
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -130,7 +130,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
 			}
 
 			return erro;

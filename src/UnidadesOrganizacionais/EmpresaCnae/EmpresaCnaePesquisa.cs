@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Csla;
-using TalberiaCsla;
+using OtimizaCsla;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 {

@@ -3,8 +3,8 @@ using System.Data;
 using CoreLibrary;
 using Csla;
 using Csla.Data;
-using TalberiaCsla;
-using TalberiaCoreSF;
+using OtimizaCsla;
+using OtimizaCoreSF;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 {
@@ -290,7 +290,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 		#endregion
 
 		#region Exception Block
-		public static TalberiaCoreSF.Mensagem TryGet( out EmpresaCnaeViewListInfo businessObject )
+		public static OtimizaCoreSF.Mensagem TryGet( out EmpresaCnaeViewListInfo businessObject )
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -300,13 +300,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGet( string filter, out EmpresaCnaeViewListInfo businessObject )
+		public static OtimizaCoreSF.Mensagem TryGet( string filter, out EmpresaCnaeViewListInfo businessObject )
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -316,13 +316,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGetByUnOrganizacionalId(Guid UnOrganizacionalId, out EmpresaCnaeViewListInfo businessObject)
+		public static OtimizaCoreSF.Mensagem TryGetByUnOrganizacionalId(Guid UnOrganizacionalId, out EmpresaCnaeViewListInfo businessObject)
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -332,13 +332,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGet( string filter, string sortOrder, out EmpresaCnaeViewListInfo businessObject )
+		public static OtimizaCoreSF.Mensagem TryGet( string filter, string sortOrder, out EmpresaCnaeViewListInfo businessObject )
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -348,13 +348,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGet( string filter, string sortOrder, int rowStart, int rowEnd, out EmpresaCnaeViewListInfo businessObject )
+		public static OtimizaCoreSF.Mensagem TryGet( string filter, string sortOrder, int rowStart, int rowEnd, out EmpresaCnaeViewListInfo businessObject )
 		{
 			Mensagem erro = new Mensagem();
 			businessObject = null;
@@ -364,13 +364,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGetCount( out int count )
+		public static OtimizaCoreSF.Mensagem TryGetCount( out int count )
 		{
 			Mensagem erro = new Mensagem();
 			count = 0;
@@ -380,13 +380,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGetCount( string filter, out int count )
+		public static OtimizaCoreSF.Mensagem TryGetCount( string filter, out int count )
 		{
 			Mensagem erro = new Mensagem();
 			count = 0;
@@ -396,13 +396,13 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
 			}
 
 			return erro;
 		}
 
-		public static TalberiaCoreSF.Mensagem TryGetById( string filter, out Guid id )
+		public static OtimizaCoreSF.Mensagem TryGetById( string filter, out Guid id )
 		{
 			Mensagem erro = new Mensagem();
 			id = Guid.Empty;
@@ -413,7 +413,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			catch( Exception ex )
 			{
-				TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
+				OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock( ex, ref  erro );
 			}
 
 			return erro;

@@ -11,8 +11,8 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
     using Csla.Data;
     using Csla.Validation;
     using CoreLibrary;
-    using TalberiaCoreSF;
-    using TalberiaCsla;
+    using OtimizaCoreSF;
+    using OtimizaCsla;
     using Historicos;
     using UnidadesOrganizacionais.EmpresaCnae;
     using Mensagens;

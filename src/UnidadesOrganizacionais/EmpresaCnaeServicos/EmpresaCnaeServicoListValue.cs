@@ -6,7 +6,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
     using Csla;
     using Csla.Data;
     using CoreLibrary;
-    using TalberiaCoreSF;
+    using OtimizaCoreSF;
 
     #endregion
 

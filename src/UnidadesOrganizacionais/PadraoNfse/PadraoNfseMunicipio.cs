@@ -1,4 +1,4 @@
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 
 namespace PrincipalLibrary.UnidadesOrganizacionais.PadraoNfse
 {

@@ -1,0 +1,38 @@
+using System;
+
+namespace CoreLibrary
+{
+    /// <summary>
+    /// Tipo de consulta que uma conexão executará.
+    /// </summary>
+    public enum LogQueryType
+    {
+        Select,
+        Insert
+    }
+
+    /// <summary>
+    /// A propriedade não entra no histórico de alterações.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, Inherited = true)]
+    public class NotNotifyPropertyChangeAttribute : Attribute { }
+
+    /// <summary>
+    /// Dados do usuário autenticado.
+    /// </summary>
+    public interface IAutenticacaoInfo
+    {
+        string Login { get; }
+        Guid GrupoId { get; }
+        Guid EmpresaId { get; }
+        Guid OrgaoId { get; }
+    }
+
+    /// <summary>
+    /// Identificador do contexto de um principal.
+    /// </summary>
+    public interface IPrincipalContextId
+    {
+        Guid ContextId { get; set; }
+    }
+}

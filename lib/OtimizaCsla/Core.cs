@@ -1,0 +1,8 @@
+namespace OtimizaCsla.Core
+{
+    public interface INoticeable
+    {
+        void StoreFields();
+        void NotifyDeleted();
+    }
+}

@@ -1,0 +1,9 @@
+namespace OtimizaCsla.Security
+{
+    internal static class NamespaceSecurity { }
+}
+
+namespace OtimizaCsla.CslaExtensions
+{
+    internal static class NamespaceCslaExtensions { }
+}

@@ -1,0 +1,4 @@
+namespace SecurityLibrary
+{
+    internal static class NamespaceSecurityLibrary { }
+}
