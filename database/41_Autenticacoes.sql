@@ -46,16 +46,6 @@ BEGIN
 		RAISERROR('SenhaNaoInformada', 16, 1)
 		RETURN
 	END
-	IF EXISTS (SELECT Id FROM dbo.Principal_Autenticacoes WHERE Login = @Login AND Id <> @Id)
-	BEGIN
-		RAISERROR('LoginJaUtilizado', 16, 1)
-		RETURN
-	END
-	IF @UsuarioId IS NOT NULL AND EXISTS (SELECT Id FROM dbo.Principal_Autenticacoes WHERE EmpresaId = @EmpresaId AND UsuarioId = @UsuarioId AND Id <> @Id)
-	BEGIN
-		RAISERROR('AutenticacaoUsuarioJaCadastrada', 16, 1)
-		RETURN
-	END
 	INSERT INTO dbo.Principal_Autenticacoes (Id, EmpresaId, UsuarioId, PerfilId, Login, Senha)
 	VALUES (@Id, @EmpresaId, @UsuarioId, @PerfilId, @Login, @Senha)
 END
@@ -77,16 +67,6 @@ BEGIN
 	IF ISNULL(@Senha, N'') = N''
 	BEGIN
 		RAISERROR('SenhaNaoInformada', 16, 1)
-		RETURN
-	END
-	IF EXISTS (SELECT Id FROM dbo.Principal_Autenticacoes WHERE Login = @Login AND Id <> @Id)
-	BEGIN
-		RAISERROR('LoginJaUtilizado', 16, 1)
-		RETURN
-	END
-	IF @UsuarioId IS NOT NULL AND EXISTS (SELECT Id FROM dbo.Principal_Autenticacoes WHERE EmpresaId = @EmpresaId AND UsuarioId = @UsuarioId AND Id <> @Id)
-	BEGIN
-		RAISERROR('AutenticacaoUsuarioJaCadastrada', 16, 1)
 		RETURN
 	END
 	UPDATE dbo.Principal_Autenticacoes SET EmpresaId = @EmpresaId, UsuarioId = @UsuarioId, PerfilId = @PerfilId, Login = @Login, Senha = @Senha

@@ -25,6 +25,12 @@ CREATE TABLE dbo.SAC_Reclamacoes (
 	CONSTRAINT IX_SAC_Reclamacoes_Numero UNIQUE (Numero)
 )
 GO
+CREATE TABLE dbo.SAC_ReclamacoesNumeracao (
+	Ano int NOT NULL,
+	UltimoNumero bigint NOT NULL,
+	CONSTRAINT PK_SAC_ReclamacoesNumeracao PRIMARY KEY (Ano)
+)
+GO
 CREATE PROCEDURE dbo.SAC_Reclamacoes_Get
 	@Id uniqueidentifier
 AS
@@ -58,8 +64,14 @@ CREATE PROCEDURE dbo.SAC_Reclamacoes_Add
 AS
 BEGIN
 	SET NOCOUNT ON
-	SELECT @Numero = ISNULL(MAX(Numero), 0) + 1 FROM dbo.SAC_Reclamacoes
-	SET @NumeroAbreviado = CAST(@Numero AS varchar(20)) + '/' + CAST(YEAR(GETDATE()) AS varchar(4))
+	DECLARE @Ano int = YEAR(GETDATE())
+	DECLARE @Sequencial bigint
+	IF NOT EXISTS (SELECT Ano FROM dbo.SAC_ReclamacoesNumeracao WHERE Ano = @Ano)
+		INSERT INTO dbo.SAC_ReclamacoesNumeracao (Ano, UltimoNumero) VALUES (@Ano, 0)
+	UPDATE dbo.SAC_ReclamacoesNumeracao SET UltimoNumero = UltimoNumero + 1 WHERE Ano = @Ano
+	SELECT @Sequencial = UltimoNumero FROM dbo.SAC_ReclamacoesNumeracao WHERE Ano = @Ano
+	SET @Numero = CAST(@Ano AS bigint) * 1000000 + @Sequencial
+	SET @NumeroAbreviado = CAST(@Sequencial AS varchar(20)) + '/' + CAST(@Ano AS varchar(4))
 	INSERT INTO dbo.SAC_Reclamacoes (Id, ContatoId, Numero, NumeroAbreviado, Tipo, ReclamacaoDataHora, Assunto, Reclamante,
 		ReclamanteTelefoneDDD, ReclamanteTelefone, ReclamanteEmail, ApelacaoReferencia, EnviarEmailReclamante, UsuarioCriacaoLogin,
 		UsuarioCriacaoNome, Situacao, IncluidoDataHora, UltimaAlteracaoDataHora, ReclamanteCpfCnpj, Inspecao)

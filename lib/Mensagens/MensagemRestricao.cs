@@ -22,6 +22,7 @@ namespace Mensagens
         public static string FK_Financeiro_DocumentosTipos_Principal_GruposGerenciais => EmUso("Documentos Tipos");
         public static string FK_Financeiro_EmpresaCnae_Principal_UnidadesOrganizacionais => EmUso("Empresa CNAE");
         public static string FK_Financeiro_Mensagens_Principal_GruposGerenciais => EmUso("Mensagens");
+        public static string FK_Financeiro_PagamentosPeriodicos_Principal_Contatos => EmUso("Pagamentos Periódicos");
         public static string FK_Financeiro_ParametrosData_Principal_GruposGerenciais => EmUso("Parâmetros Data");
         public static string FK_Financeiro_Parametros_Principal_GruposGerenciais => EmUso("Parâmetros");
         public static string FK_Financeiro_Principal_GruposGerenciais_ConciliacaoAutomaticaRegras => EmUso("Regras de Conciliação Automática");

@@ -6,7 +6,7 @@ using System.Text;
 namespace Otimiza.Ciphering
 {
     /// <summary>
-    /// AES em modo CBC; a chave vem do SHA-256 do texto da chave e o IV aleatório vai à frente do texto cifrado (Base64).
+    /// AES em modo CBC; chave e IV vêm do SHA-256 do texto da chave (mesmo texto e chave, mesma cifra) e o IV vai à frente do texto cifrado (Base64).
     /// </summary>
     public static class AES
     {
@@ -19,7 +19,6 @@ namespace Otimiza.Ciphering
         {
             using (Aes aes = Criar(key, level))
             {
-                aes.GenerateIV();
                 byte[] plain = Encoding.UTF8.GetBytes(plainText ?? string.Empty);
                 using (ICryptoTransform t = aes.CreateEncryptor())
                 {
@@ -71,6 +70,9 @@ namespace Otimiza.Ciphering
             Buffer.BlockCopy(hash, 0, k, 0, k.Length);
             aes.KeySize = k.Length * 8;
             aes.Key = k;
+            byte[] iv = new byte[16];
+            Buffer.BlockCopy(hash, 16, iv, 0, 16);
+            aes.IV = iv;
             return aes;
         }
     }

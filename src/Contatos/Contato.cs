@@ -2575,7 +2575,7 @@ namespace PrincipalLibrary.Contatos
             }
             else if (ex.Message.Contains("FK_Financeiro_PagamentosPeriodicos_Principal_Contatos"))
             {
-                throw new DatabaseValidationException(MensagemRestricao.FK_Financeiro_Contratos_Principal_Contatos);
+                throw new DatabaseValidationException(MensagemRestricao.FK_Financeiro_PagamentosPeriodicos_Principal_Contatos);
             }
             else if (ex.Message.Contains("FK_Financeiro_RecebimentosPeriodicos_Principal_Contatos"))
             {

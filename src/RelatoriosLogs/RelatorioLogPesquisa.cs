@@ -19,8 +19,8 @@ namespace PrincipalLibrary.RelatoriosLogs
 		private string _servico = string.Empty;
 		private string _solicitacaoDe = string.Empty;
 		private string _solicitacaoAte = string.Empty;
-		private string _horaInicial = "000000";
-		private string _horaFinal = "000000";
+		private string _horaInicial = "00:00:00";
+		private string _horaFinal = "00:00:00";
 		private string _solicitacaoDataHoraDe = string.Empty;
 		private string _solicitacaoDataHoraAte = string.Empty;
 		private string _usuarioLogin = string.Empty;
@@ -340,7 +340,7 @@ namespace PrincipalLibrary.RelatoriosLogs
 					maxValue = maxValue.AddDays(1);
 					minValue = maxValue.AddSeconds(-1);
 
-				if (!_horaInicial.Equals("00:00:00"))
+				if (!_horaFinal.Equals("00:00:00"))
 				{
 					_solicitacaoDataHoraAte = minValue.ToString("dd/MM/yyyy") + " " + HoraFinal.ToString();
                     DateTime.TryParse(_solicitacaoDataHoraAte, out minValue);

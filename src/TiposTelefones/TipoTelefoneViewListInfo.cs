@@ -43,7 +43,7 @@ namespace PrincipalLibrary.TiposTelefones
             return GetCount(searchObject.GetFilter());
         }
 
-        public static int GetId(ISearchBase searchObject)
+        public static Guid GetId(ISearchBase searchObject)
         {
             return GetId(searchObject.GetFilter());
         }
@@ -159,8 +159,8 @@ namespace PrincipalLibrary.TiposTelefones
         [Serializable]
         private class GetIdCommand : CommandBase
         {
-            private int _id;
-            public int Id
+            private Guid _id;
+            public Guid Id
             {
                 get { return _id; }
             }
@@ -199,7 +199,7 @@ namespace PrincipalLibrary.TiposTelefones
 
                         if (ret != null)
                         {
-                            _id = (int)ret;
+                            _id = (Guid)ret;
                         }
                     }
                 }
@@ -222,7 +222,7 @@ namespace PrincipalLibrary.TiposTelefones
             return cmd.Count;
         }
 
-        private static int GetId(string filter)
+        private static Guid GetId(string filter)
         {
             GetIdCommand cmd = new GetIdCommand(filter);
             cmd = DataPortal.Execute<GetIdCommand>(cmd);

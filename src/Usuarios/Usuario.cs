@@ -43,8 +43,7 @@ namespace PrincipalLibrary.Usuarios
         SmartDate _ultimaVisita = new SmartDate(true);
         Boolean _ativo = true;
         /// <summary>
-        /// Kept in step with _ativo by the Ativo setter only; both start as active, and FetchObject
-        /// sets _ativo without touching this, so the two can differ after a load.
+        /// Kept in step with _ativo by the Ativo setter and by FetchObject; both start as active.
         /// </summary>
         string _ativoString = "Sim";
         string _cpf = string.Empty;
@@ -580,6 +579,7 @@ namespace PrincipalLibrary.Usuarios
                 _dataCriacao = dr.GetSmartDate("DataCriacao", _dataCriacao.EmptyIsMin, DateTimeKind.Local);
                 _ultimaVisita = dr.GetSmartDate("UltimaVisita", _ultimaVisita.EmptyIsMin, DateTimeKind.Local);
                 _ativo = dr.GetBoolean("Ativo");
+                _ativoString = _ativo ? "Sim" : "Não";
                 _cpf = dr.GetString("Cpf");
                 _dataNascimento = dr.GetSmartDate("DataNascimento", _dataNascimento.EmptyIsMin, DateTimeKind.Local);
                 _motivoBloqueio = dr.GetString("MotivoBloqueio");

@@ -755,7 +755,7 @@ namespace PrincipalLibrary.WebServiceLogs
                 add = add.AddDays(1);
                 dataFinal = add.AddSeconds(-1);
                 
-                if (!_horaInicial.Equals("00:00:00"))
+                if (!_horaFinal.Equals("00:00:00"))
                 {
                     _solicitacaoDataHoraAte = dataFinal.ToString("dd/MM/yyyy") + " " + HoraFinal.ToString();
                     DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);

@@ -419,7 +419,7 @@ namespace PrincipalLibrary.WebServiceLogs
           cmd.Parameters.Add("@DatabaseName", SqlDbType.VarChar);
           cmd.Parameters["@DatabaseName"].Direction = ParameterDirection.Output;
           cmd.Parameters["@DatabaseName"].Size = 50;
-          cmd.ExecuteReader();
+          cmd.ExecuteNonQuery();
           nomeBanco = cmd.Parameters["@DatabaseName"].Value.ToString();
         }
       }

@@ -35,7 +35,15 @@ namespace Csla
         {
             C item = this[index];
             base.RemoveItem(index);
+            item.MarkDeletedCore();
             if (!item.IsNew) _deletedList.Add(item);
+        }
+
+        /// <summary>Writes the list through its DataPortal_Update and returns it.</summary>
+        public virtual T Save()
+        {
+            DataPortal_Update();
+            return (T)this;
         }
 
         protected virtual void DataPortal_Update() { throw new NotSupportedException("DataPortal_Update"); }

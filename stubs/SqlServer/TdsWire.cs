@@ -59,7 +59,7 @@ sealed class WireType
     static bool Fixed(byte t) => t is 0x1F or 0x30 or 0x32 or 0x34 or 0x38 or 0x7F or 0x3D or 0x3A or 0x3E or 0x3B or 0x3C or 0x7A;
     static bool ByteLen(byte t) => t is 0x24 or 0x26 or 0x68 or 0x6D or 0x6F or 0x6E or 0x6A or 0x6C or 0x28 or 0x29 or 0x2A or 0x2B;
     static bool UShortLen(byte t) => t is 0xA5 or 0xAD or 0xA7 or 0xAF or 0xE7 or 0xEF;
-    public int Length => Size < 0 ? -1 : Tds is 0xE7 or 0xEF or 0x63 ? Size / 2 : Size;
+    public int Length => Size < 0 || !UShortLen(Tds) ? -1 : Tds is 0xE7 or 0xEF ? Size / 2 : Size;
 
     /// <summary>The nullable wire form for a declared SQL type (len: chars for text, bytes for binary, -1 max).</summary>
     public static WireType For(SqlType t, int len, byte precision = 18, byte scale = 0)

@@ -32,8 +32,7 @@ namespace PrincipalLibrary.Tests
             while ((line = _server.StandardOutput.ReadLine()) != null && !line.Contains("listening")) { }
             if (line == null)
                 throw new InvalidOperationException("SQL Server stand-in did not start: " + error.Result);
-            _server.OutputDataReceived += (s, e) => { };
-            _server.BeginOutputReadLine();
+            _server.StandardOutput.ReadToEndAsync();
         }
 
         public void Dispose()

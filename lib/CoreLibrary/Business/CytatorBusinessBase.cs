@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
 using CoreLibrary.Business.Core;
@@ -7,6 +9,7 @@ using CoreLibrary.Connector;
 using CoreLibrary.DataAccess;
 using CoreLibrary.Resources;
 using Csla;
+using Csla.Data;
 using OtimizaCoreSF;
 
 namespace CoreLibrary.Business
@@ -67,6 +70,48 @@ namespace CoreLibrary.Business
             T obj = CytatorData.Create<T>();
             obj.ValidationRules.CheckRules();
             return obj;
+        }
+
+        /// <summary>
+        /// Objeto lido pela procedure Get de [Procedures] com a chave primária; HasData diz se o registro existe.
+        /// </summary>
+        public static T Get(object id)
+        {
+            return DataPortal.Fetch<T>(new GetCriteria(id));
+        }
+
+        [Serializable]
+        private class GetCriteria
+        {
+            public readonly object Id;
+
+            public GetCriteria(object id)
+            {
+                Id = id;
+            }
+        }
+
+        private void DataPortal_Fetch(GetCriteria criteria)
+        {
+            ProceduresAttribute procedures = CytatorData.Get<ProceduresAttribute>(GetType());
+            if (procedures == null || string.IsNullOrEmpty(procedures.Get))
+                throw new InvalidOperationException(string.Format(CoreTexts.ProcedureNaoInformada, "Get", GetType().Name));
+            PropertyInfo key = CytatorData.GetProperties(GetType()).First(p => CytatorData.Has<PrimaryKeyAttribute>(p));
+
+            using (CytatorSqlConnection cn = CytatorData.Open(GetConnector()))
+            using (CytatorSqlCommand cm = cn.CreateCommand())
+            {
+                cm.CommandType = CommandType.StoredProcedure;
+                cm.CommandText = procedures.Get;
+                cm.Parameters.AddWithValue("@" + key.Name, CytatorData.ToDbValue(criteria.Id));
+                SqlDataReader dr = cm.ExecuteReader();
+                using (SafeDataReader safe = new SafeDataReader(dr))
+                {
+                    if (ReadData(safe))
+                        CytatorData.Fill(this, dr, CytatorData.Columns(GetType(), dr));
+                }
+            }
+            OnFetched();
         }
 
         protected static Mensagem TrySelect(out List<T> list, QueryOptions options, string filter, params object[] args)

@@ -73,7 +73,7 @@ namespace CoreLibrary.DataAccess
             return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
-        private static CytatorSqlConnection Open(CytatorSqlConnector connector)
+        internal static CytatorSqlConnection Open(CytatorSqlConnector connector)
         {
             CytatorSqlConnection cn = connector.CreateConnection();
             try
@@ -119,21 +119,11 @@ namespace CoreLibrary.DataAccess
 
                     using (SqlDataReader dr = cm.ExecuteReader())
                     {
-                        HashSet<string> columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-                        for (int i = 0; i < dr.FieldCount; i++)
-                            columns.Add(dr.GetName(i));
-                        PropertyInfo[] properties = GetProperties(typeof(T))
-                            .Where(p => !Has<IgnoreAttribute>(p) && p.GetSetMethod(true) != null && columns.Contains(p.Name)).ToArray();
-
+                        PropertyInfo[] properties = Columns(typeof(T), dr);
                         while (dr.Read())
                         {
                             T item = Create<T>();
-                            foreach (PropertyInfo p in properties)
-                            {
-                                object value = dr[p.Name];
-                                if (!(value is DBNull))
-                                    p.GetSetMethod(true).Invoke(item, new[] { ToPropertyValue(value, p.PropertyType) });
-                            }
+                            Fill(item, dr, properties);
                             loaded?.Invoke(item);
                             list.Add(item);
                         }
@@ -144,6 +134,27 @@ namespace CoreLibrary.DataAccess
             catch (Exception ex)
             {
                 return MessageFactory.Failure(ex);
+            }
+        }
+
+        /// <summary>
+        /// Propriedades graváveis (não [Ignore]) que têm coluna de mesmo nome no resultado.
+        /// </summary>
+        internal static PropertyInfo[] Columns(Type type, IDataRecord dr)
+        {
+            HashSet<string> columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i < dr.FieldCount; i++)
+                columns.Add(dr.GetName(i));
+            return GetProperties(type).Where(p => !Has<IgnoreAttribute>(p) && p.GetSetMethod(true) != null && columns.Contains(p.Name)).ToArray();
+        }
+
+        internal static void Fill(object item, IDataRecord dr, PropertyInfo[] properties)
+        {
+            foreach (PropertyInfo p in properties)
+            {
+                object value = dr[p.Name];
+                if (!(value is DBNull))
+                    p.GetSetMethod(true).Invoke(item, new[] { ToPropertyValue(value, p.PropertyType) });
             }
         }
 

@@ -59,6 +59,10 @@ namespace Csla.Core
         protected void MarkOld() { _isNew = false; _isDirty = false; }
         protected void MarkNew() { _isNew = true; _isDirty = true; _isDeleted = false; }
         protected void MarkDeleted() { _isDeleted = true; _isDirty = true; }
+        internal void MarkDeletedCore() => MarkDeleted();
+
+        /// <summary>Marks the object for deletion by the next Save.</summary>
+        public void Delete() => MarkDeleted();
 
         /// <summary>No undo levels are ever opened, so there is nothing to commit.</summary>
         public void ApplyEdit() { }

@@ -7,14 +7,14 @@ using System.Reflection;
 
 namespace Csla.Data
 {
-    /// <summary>Reader whose typed getters turn NULL into the type's default; the indexer gives the raw value.</summary>
+    /// <summary>Reader whose typed getters turn NULL into the type's default; the indexer turns it into null.</summary>
     public class SafeDataReader : IDisposable
     {
         private readonly IDataReader _dr;
 
         public SafeDataReader(IDataReader dataReader) { _dr = dataReader; }
 
-        public object this[string name] => _dr[name];
+        public object this[string name] { get { object v = _dr[name]; return v is DBNull ? null : v; } }
 
         public bool Read() => _dr.Read();
         public bool NextResult() => _dr.NextResult();
