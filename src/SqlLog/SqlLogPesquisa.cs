@@ -428,10 +428,10 @@ namespace PrincipalLibrary.SqlLog
                 }
             }
 
-            if (!String.IsNullOrEmpty(SolicitacaoDataHoraDe))
+            if (!String.IsNullOrEmpty(SolicitacaoDataHoraAte))
             {
                 DateTime _SolicitacaoDataHoraAte = DateTime.MinValue;
-                DateTime.TryParse(SolicitacaoDataHoraDe, out _SolicitacaoDataHoraAte);
+                DateTime.TryParse(SolicitacaoDataHoraAte, out _SolicitacaoDataHoraAte);
                 if (!_horaFinal.Equals("00:00:00"))
                 {
                     // Like the start bound, this writes the combined text back into the field,

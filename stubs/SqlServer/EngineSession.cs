@@ -1,7 +1,6 @@
 // SQL Server stand-in that serves only what PrincipalLibrary and database/ send: one connection's session,
 // running batches, procedure calls (RPC and EXEC), sp_executesql and the control flow of T-SQL.
 using System.Text.RegularExpressions;
-using Microsoft.Data.Sqlite;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 
 namespace SqlServerStandIn;
@@ -32,7 +31,7 @@ sealed partial class Session : ISqlSession
     internal SqlErr Caught;
     List<ResultItem> _out;
     readonly Stack<string> _procs = new();
-    int _try;
+    int _try, _line;
 
     public Session(Engine e, string database)
     {
@@ -66,7 +65,7 @@ sealed partial class Session : ISqlSession
         foreach (var p in ps.Where(p => p.IsOutput))
         {
             var t = Types.Make(p.Type, p.Length, p.Precision, p.Scale);
-            object v = f.Vars.TryGetValue(p.Name ?? "", out var var) ? Types.Out(Types.Conv(var.Value, var.Type, t), t) : null;
+            object v = f.Vars.TryGetValue(At(p.Name), out var var) ? Types.Out(Types.Conv(var.Value, var.Type, t), t) : null;
             outs.Parameters.Add(new Parameter { Name = p.Name, Type = p.Type, Length = p.Length, Precision = p.Precision, Scale = p.Scale, IsOutput = true, Value = v });
         }
         if (outs.Parameters.Count > 0) _out.Add(outs);
@@ -91,9 +90,7 @@ sealed partial class Session : ISqlSession
             _try = 0;
             try { a(); }
             catch (SqlErr e) { AddError(e); }
-            catch (SqliteException e) { AddError(new SqlErr(8624, "Internal error of the SQL Server stand-in: " + e.Message)); }
-            catch (Exception e) when (e is InvalidCastException or FormatException or OverflowException or ArgumentException or InvalidOperationException
-                                          or NullReferenceException or IndexOutOfRangeException or KeyNotFoundException or NotSupportedException)
+            catch (Exception e) when (e is not OutOfMemoryException)
             {
                 AddError(new SqlErr(8624, "Internal error of the SQL Server stand-in: " + e.Message));
             }
@@ -101,10 +98,12 @@ sealed partial class Session : ISqlSession
         }
     }
 
+    static string At(string name) => string.IsNullOrEmpty(name) || name.StartsWith('@') ? name : "@" + name;
+
     void AddError(SqlErr e)
     {
         Error = e.Number;
-        _out.Add(new ErrorItem { Number = e.Number, Class = e.Class, Message = e.Message, Procedure = _procs.Count > 0 ? _procs.Peek() : "" });
+        _out.Add(new ErrorItem { Number = e.Number, Class = e.Class, Message = e.Message, Procedure = _procs.Count > 0 ? _procs.Peek() : "", Line = Math.Max(1, _line) });
     }
 
     Flow Block(IEnumerable<TSqlStatement> statements, Frame f)
@@ -121,6 +120,7 @@ sealed partial class Session : ISqlSession
     {
         try
         {
+            _line = st.StartLine;
             var fl = Do(st, f);
             if (st is not IfStatement and not BeginEndBlockStatement) Error = 0;
             return fl;
@@ -271,7 +271,12 @@ sealed partial class Session : ISqlSession
                     _ => Types.Make(SqlType.Int)
                 };
             }
-            rs.Columns.Add(Types.Named(t, names[i], true));
+            t = Types.Named(t, names[i], true);
+            if (t.Type == SqlType.Decimal) t.Precision = 38;
+            if (t.Length > 0 && (Types.IsText(t.Type) || Types.IsBin(t.Type) && t.Type != SqlType.Timestamp)
+                && rows.Any(r => r[i] is string str && str.Length > t.Length || r[i] is byte[] b && b.Length > t.Length))
+                t.Length = -1;
+            rs.Columns.Add(t);
         }
         foreach (var r in rows) rs.Rows.Add(r.Select((v, i) => Types.Out(v, rs.Columns[i])).ToArray());
         _out.Add(rs);
@@ -315,7 +320,7 @@ sealed partial class Session : ISqlSession
             if (string.IsNullOrEmpty(a.name))
                 pp = i < ps.Count ? ps[i] : throw new SqlErr(8144, $"Procedure or function {p.Name} has too many arguments specified.");
             else
-                pp = ps.FirstOrDefault(x => x.VariableName.Value.Equals(a.name, StringComparison.OrdinalIgnoreCase))
+                pp = ps.FirstOrDefault(x => x.VariableName.Value.Equals(At(a.name), StringComparison.OrdinalIgnoreCase))
                      ?? throw new SqlErr(8145, $"{a.name} is not a parameter for procedure {p.Name}.");
             bound[pp.VariableName.Value] = (a.value, a.type);
         }
@@ -354,7 +359,7 @@ sealed partial class Session : ISqlSession
             if (m.Groups[4].Success) targs.Add(m.Groups[4].Value);
             var t = Types.FromName(m.Groups[2].Value, targs);
             string name = m.Groups[1].Value;
-            var a = args.FirstOrDefault(x => name.Equals(x.name, StringComparison.OrdinalIgnoreCase));
+            var a = args.FirstOrDefault(x => name.Equals(At(x.name), StringComparison.OrdinalIgnoreCase));
             if (a.name == null && k < args.Count && string.IsNullOrEmpty(args[k].name)) a = args[k];
             k++;
             nf.Vars[name] = new Var { Type = t, Value = Types.Conv(a.value, a.type, t) };

@@ -481,7 +481,12 @@ sealed class Tr
         var ps = f.Parameters;
         string Arg(int i, out ColumnInfo at) => Expr(ps[i], s, out at);
         string A(int i) => Expr(ps[i], s, out _);
-        string Part(int i) => ps[i] is ColumnReferenceExpression c ? "'" + Last(c.MultiPartIdentifier) + "'" : Expr(ps[i], s, out _);
+        string Part(int i) => ps[i] switch
+        {
+            IdentifierLiteral il => "'" + il.Value + "'",
+            ColumnReferenceExpression c => "'" + Last(c.MultiPartIdentifier) + "'",
+            _ => Expr(ps[i], s, out _)
+        };
         string DateArg(int i)
         {
             string x = Expr(ps[i], s, out var at);

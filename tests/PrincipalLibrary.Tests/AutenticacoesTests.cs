@@ -3,6 +3,7 @@ using System.Linq;
 using Csla;
 using Mensagens;
 using PrincipalLibrary.Autenticacoes;
+using PrincipalLibrary.Contatos;
 using PrincipalLibrary.Security;
 using PrincipalLibrary.Usuarios;
 using Xunit;
@@ -98,8 +99,13 @@ namespace PrincipalLibrary.Tests.Autenticacoes
         public void AutenticacaoViewListInfo_ListaContaEBuscaPorIdLoginUsuarioEEmpresa()
         {
             var usuario = NovoUsuario();
-            var empresa = Guid.NewGuid();
+            var contato = Contato.New(GruposGerenciais.Grupos.Novo().Id);
+            contato.CpfCnpj = Dados.NovoCnpj();
+            contato.NomeRazaoSocial = "Empresa " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            contato = contato.Save();
+            var empresa = contato.Id;
             var doUsuario = Nova(usuario.Id, empresa).Save();
+            Assert.Equal(contato.NomeRazaoSocial, Autenticacao.Get(doUsuario.Id).EmpresaNomeRazaoSocial);
             var daEmpresa = Nova(Guid.Empty, empresa, "empresa1").Save();
             string filtro = "EmpresaId = '" + empresa + "'";
 
@@ -114,8 +120,8 @@ namespace PrincipalLibrary.Tests.Autenticacoes
             AutenticacaoViewListInfo lista;
             Assert.True(AutenticacaoViewListInfo.TryGetByLogin(doUsuario.Login, out lista).Sucesso);
             var info = lista.Single();
-            Assert.Equal(new object[] { doUsuario.Id, usuario.Id, usuario.Nome, usuario.Cpf, empresa, "senha123" },
-                new object[] { info.Id, info.UsuarioId, info.UsuarioNome, info.UsuarioCpf, info.EmpresaId, info.Senha });
+            Assert.Equal(new object[] { doUsuario.Id, usuario.Id, usuario.Nome, usuario.Cpf, empresa, contato.CpfCnpj, contato.NomeRazaoSocial, "senha123" },
+                new object[] { info.Id, info.UsuarioId, info.UsuarioNome, info.UsuarioCpf, info.EmpresaId, info.EmpresaCpfCnpj, info.EmpresaNomeRazaoSocial, info.Senha });
 
             Assert.True(AutenticacaoViewListInfo.TryGetByUsuarioIdEmpresaId(usuario.Id, empresa, out lista).Sucesso);
             Assert.Equal(doUsuario.Id, lista.Single().Id);

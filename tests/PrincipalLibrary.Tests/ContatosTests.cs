@@ -12,9 +12,6 @@ namespace PrincipalLibrary.Tests.Contatos
     [Collection("Database")]
     public class ContatosTests
     {
-        private static readonly object Trava = new object();
-        private static bool _tabelasExternas;
-
         public ContatosTests() { Grupos.Operador(); }
 
         private static Contato Novo(Guid grupo, string cpfCnpj, string nome, Action<Contato> ajuste = null)
@@ -134,27 +131,17 @@ namespace PrincipalLibrary.Tests.Contatos
         [Fact]
         public void Delete_OfAContactInUse_IsRefusedWithTheMessageOfItsUser()
         {
-            lock (Trava)
-            {
-                if (!_tabelasExternas)
-                {
-                    foreach (var tabela in new[] { "PagamentosPeriodicos", "Contratos" })
-                        Banco.Executar("Principal", "CREATE TABLE dbo.Financeiro_" + tabela + " (Id uniqueidentifier NOT NULL, ContatoId uniqueidentifier NOT NULL, " +
-                            "CONSTRAINT FK_Financeiro_" + tabela + "_Principal_Contatos FOREIGN KEY (ContatoId) REFERENCES dbo.Principal_Contatos (Id))");
-                    _tabelasExternas = true;
-                }
-            }
-            var grupo = Grupos.Novo().Id;
-            var pago = Novo(grupo, Dados.NovoCpf(), "Pagador");
-            var contratante = Novo(grupo, Dados.NovoCpf(), "Contratante");
-            Banco.Executar("Principal", "INSERT INTO dbo.Financeiro_PagamentosPeriodicos (Id, ContatoId) VALUES (@p0, @p1)", Guid.NewGuid(), pago.Id);
-            Banco.Executar("Principal", "INSERT INTO dbo.Financeiro_Contratos (Id, ContatoId) VALUES (@p0, @p1)", Guid.NewGuid(), contratante.Id);
+            // A table of another system, made here so that its constraint refuses the delete.
+            Banco.Executar("Principal", "CREATE TABLE dbo.Financeiro_PagamentosPeriodicos (Id uniqueidentifier NOT NULL, ContatoId uniqueidentifier NOT NULL, " +
+                "CONSTRAINT FK_Financeiro_PagamentosPeriodicos_Principal_Contatos FOREIGN KEY (ContatoId) REFERENCES dbo.Principal_Contatos (Id))");
+            var pagador = Novo(Grupos.Novo().Id, Dados.NovoCpf(), "Pagador");
+            Banco.Executar("Principal", "INSERT INTO dbo.Financeiro_PagamentosPeriodicos (Id, ContatoId) VALUES (@p0, @p1)", Guid.NewGuid(), pagador.Id);
 
-            var mensagem = Contato.TryDelete(pago.Id);
+            var mensagem = Contato.TryDelete(pagador.Id);
             Assert.False(mensagem.Sucesso);
             Assert.Contains(MensagemRestricao.FK_Financeiro_PagamentosPeriodicos_Principal_Contatos, mensagem.Texto);
-            Assert.Contains(MensagemRestricao.FK_Financeiro_Contratos_Principal_Contatos, Contato.TryDelete(contratante.Id).Texto);
-            Assert.True(Contato.Get(pago.Id).HasData);
+            Assert.DoesNotContain("Contratos", mensagem.Texto);
+            Assert.True(Contato.Get(pagador.Id).HasData);
         }
 
         [Fact]

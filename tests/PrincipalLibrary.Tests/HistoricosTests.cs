@@ -1,12 +1,12 @@
 using System;
 using System.Linq;
+using System.Security.Principal;
 using System.Threading;
 using CoreLibrary;
 using Csla;
 using OtimizaCsla.HistoryLogging;
 using PrincipalLibrary.GruposGerenciais;
 using PrincipalLibrary.Historicos;
-using PrincipalLibrary.Security;
 using Xunit;
 
 namespace PrincipalLibrary.Tests.Historicos
@@ -126,9 +126,9 @@ namespace PrincipalLibrary.Tests.Historicos
         }
 
         [Fact]
-        public void NoHistoryWithoutLoggedUserOrWhenTheOperationIsSwitchedOff()
+        public void NoHistoryWithoutAuthenticationDataOrWhenTheOperationIsSwitchedOff()
         {
-            Principal.Logout();
+            ApplicationContext.User = new GenericPrincipal(new GenericIdentity(""), new string[0]);
             var anonimo = NovoGrupo(false);
             anonimo.LogCustomInfo(OperationTypes.Information, "a", "b");
 

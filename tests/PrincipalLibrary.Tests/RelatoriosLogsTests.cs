@@ -1,21 +1,13 @@
 using System;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using PrincipalLibrary.RelatoriosLogs;
 using Xunit;
 
 namespace PrincipalLibrary.Tests.RelatoriosLogs
 {
     [Collection("Database")]
-    public class RelatoriosLogsTests : IDisposable
+    public class RelatoriosLogsTests
     {
-        private readonly CultureInfo _cultura = Thread.CurrentThread.CurrentCulture;
-
-        public RelatoriosLogsTests() { Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR"); }
-
-        public void Dispose() { Thread.CurrentThread.CurrentCulture = _cultura; }
-
         private static string NovoUsuario() => "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
         private static RelatorioLog Novo(string usuario, DateTime solicitacao)
@@ -84,6 +76,7 @@ namespace PrincipalLibrary.Tests.RelatoriosLogs
         [Fact]
         public void SearchByDayAndHoursFeedsListCountAndId()
         {
+            using var cultura = new CulturaBrasileira();
             var usuario = NovoUsuario();
             var dia = new DateTime(2024, 3, 15);
             var manha = Novo(usuario, dia.AddHours(10)).Save();

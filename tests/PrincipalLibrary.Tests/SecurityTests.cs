@@ -1,6 +1,8 @@
 using System;
 using Csla;
 using Otimiza;
+using PrincipalLibrary.Autenticacoes;
+using PrincipalLibrary.Contatos;
 using PrincipalLibrary.Security;
 using PrincipalLibrary.Usuarios;
 using Xunit;
@@ -11,7 +13,7 @@ namespace PrincipalLibrary.Tests.Security
     public class SecurityTests
     {
         [Fact]
-        public void RealizarLogin_ComSenhaCertaAutenticaOUsuario()
+        public void RealizarLogin_ComSenhaCertaAutenticaOUsuarioNoGrupoDaEmpresa()
         {
             var usuario = Dados.Entrar("certa123");
 
@@ -21,6 +23,17 @@ namespace PrincipalLibrary.Tests.Security
             Assert.Equal(usuario.Id, Principal.UserIdentity.UsuarioId);
             Assert.StartsWith("login", principal.Login);
             Assert.False(Principal.UserIdentity.IsAdministrador);
+
+            var grupo = GruposGerenciais.Grupos.Novo();
+            var empresa = Contato.New(grupo.Id);
+            empresa.CpfCnpj = Dados.NovoCnpj();
+            empresa.NomeRazaoSocial = "Empresa do login";
+            empresa = empresa.Save();
+            var autenticacao = Autenticacao.Get(AutenticacaoViewListInfo.GetId("Login = '" + principal.Login + "'"));
+            autenticacao.EmpresaId = empresa.Id;
+            autenticacao.Save();
+            Assert.True(Principal.RealizarLogin(principal.Login, "certa123"));
+            Assert.Equal(grupo.Id, ((Principal)ApplicationContext.User).GrupoId);
         }
 
         [Fact]

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using CoreLibrary.Connector;
 using OtimizaCoreSF;
 using PrincipalLibrary.SqlLog;
@@ -23,14 +21,8 @@ namespace PrincipalLibrary.Tests.SqlLog
     }
 
     [Collection("Database")]
-    public class SqlLogTests : IDisposable
+    public class SqlLogTests
     {
-        private readonly CultureInfo _cultura = Thread.CurrentThread.CurrentCulture;
-
-        public SqlLogTests() { Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR"); }
-
-        public void Dispose() { Thread.CurrentThread.CurrentCulture = _cultura; }
-
         /// <summary>The command log is written by the data layer of other programs, not by this library.</summary>
         private static void Registrar(string aplicacao, DateTime solicitacao, string pilha)
         {
@@ -43,6 +35,7 @@ namespace PrincipalLibrary.Tests.SqlLog
         [Fact]
         public void SearchReadsTheLogBetweenTwoDaysAndHours()
         {
+            using var cultura = new CulturaBrasileira();
             var aplicacao = "App" + Guid.NewGuid().ToString("N").Substring(0, 12);
             var dia = new DateTime(2024, 6, 3);
             Registrar(aplicacao, dia.AddHours(8), "at A.B()");

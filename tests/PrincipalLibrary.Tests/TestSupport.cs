@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
 using System.Data.SqlClient;
+using System.Globalization;
+using System.Threading;
 using PrincipalLibrary.Autenticacoes;
 using PrincipalLibrary.Security;
 using PrincipalLibrary.Usuarios;
@@ -88,5 +90,15 @@ namespace PrincipalLibrary.Tests
                 throw new InvalidOperationException("login failed for " + autenticacao.Login);
             return usuario;
         }
+    }
+
+    /// <summary>Runs a block under pt-BR, the culture the library's date texts (dd/MM/yyyy) are written and parsed in.</summary>
+    internal sealed class CulturaBrasileira : IDisposable
+    {
+        private readonly CultureInfo _anterior = Thread.CurrentThread.CurrentCulture;
+
+        public CulturaBrasileira() { Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR"); }
+
+        public void Dispose() { Thread.CurrentThread.CurrentCulture = _anterior; }
     }
 }

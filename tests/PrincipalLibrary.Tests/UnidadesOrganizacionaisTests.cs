@@ -6,7 +6,6 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
 {
     using Mensagens;
     using PrincipalLibrary.GruposGerenciais;
-    using PrincipalLibrary.Security;
     using PrincipalLibrary.UnidadesOrganizacionais;
     using PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae;
 
@@ -54,6 +53,9 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
             var unidade = Unidades.Nova(grupo);
             unidade.NomeFantasia = "Fantasia";
             unidade.Senha = "senha-smtp";
+            unidade.Telefone1 = "3333 4444";
+            unidade.Logomarca = new byte[] { 1, 2, 3 };
+            unidade.EmailSSL = true;
             unidade = unidade.Save();
             Assert.NotNull(unidade.RegistroVersao);
             Assert.NotEqual("senha-smtp", Banco.Executar("Principal", "SELECT Senha FROM dbo.Principal_UnidadesOrganizacionais WHERE Id = @p0", unidade.Id));
@@ -62,6 +64,9 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
             Assert.Equal("senha-smtp", lida.Senha);
             Assert.Equal(unidade.CpfCnpj, lida.CpfCnpj);
             Assert.Equal("Avenida Paulista", lida.Logradouro);
+            Assert.Equal("3333-4444", lida.Telefone1);
+            Assert.Equal(new byte[] { 1, 2, 3 }, lida.Logomarca);
+            Assert.True(lida.EmailSSL);
             Assert.True(lida.PessoaJuridica);
             Assert.Equal(GrupoGerencial.ObterNome(grupo), lida.GrupoGerencial);
             Assert.Equal(unidade.RegistroVersao, lida.RegistroVersao);
@@ -77,7 +82,7 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
         }
 
         [Fact]
-        public void VersaoAntigaCpfCnpjRepetidoEExclusaoComCnaeSaoRecusados()
+        public void VersaoAntigaCpfCnpjRepetidoGrupoInexistenteEExclusaoComCnaeSaoRecusados()
         {
             Guid grupo = Unidades.NovoGrupo();
             var unidade = Unidades.Salva(grupo);
@@ -94,6 +99,10 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
             repetida.CpfCnpj = unidade.CpfCnpj;
             mensagem = UnidadeOrganizacional.TrySave(ref repetida);
             Assert.Contains(string.Format(MensagemRestricao.IX_Principal_UnidadesOrganizacionais_CpfCnpj, unidade.CpfCnpj), mensagem.Texto);
+
+            var semGrupo = Unidades.Nova(Guid.NewGuid());
+            mensagem = UnidadeOrganizacional.TrySave(ref semGrupo);
+            Assert.Contains(MensagemRestricao.FK_Principal_Principal_GruposGerenciais_UnidadesOrganizacionais, mensagem.Texto);
 
             var cnae = EmpresaCnae.New();
             cnae.UnidadeOrganizacionalId = unidade.Id;
@@ -165,11 +174,11 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
             var proibida = Unidades.Salva(grupo);
             try
             {
-                var usuario = Dados.Entrar();
+                var perfil = Guid.NewGuid();
                 foreach (var unidade in new[] { permitida, inativa })
-                    Banco.Executar("Principal", "INSERT INTO dbo.Principal_UsuariosPermissoes (UsuarioId, Permissao, InstanciaId) VALUES (@p0, @p1, @p2)",
-                        usuario.Id, UnidadeOrganizacional.STR_UnidadeOrganizacionalGet, unidade.Id);
-                Assert.True(Principal.RealizarLogin(Principal.UserIdentity.Name, "segredo1"));
+                    Banco.Executar("Principal", "INSERT INTO dbo.Principal_PerfisPermissoes (PerfilId, Permissao, InstanciaId) VALUES (@p0, @p1, @p2)",
+                        perfil, UnidadeOrganizacional.STR_UnidadeOrganizacionalGet, unidade.Id);
+                Dados.Entrar(perfilId: perfil);
 
                 Assert.True(UnidadeOrganizacional.CanGetObject(permitida.Id));
                 Assert.False(UnidadeOrganizacional.CanGetObject(proibida.Id));
@@ -209,6 +218,8 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
                 var pesquisa = UnidadeOrganizacionalPesquisa.New();
                 pesquisa.GrupoGerencialId = grupo;
                 pesquisa.GenericFilter = nome;
+                pesquisa.DataCadastroDe = DateTime.Today.ToString("d");
+                pesquisa.DataCadastroAte = DateTime.Today.ToString("d");
                 string filtro = pesquisa.GetFilter();
 
                 var pagina = UnidadeOrganizacionalViewListInfo.Get(filtro, "NomeRazaoSocial", 1, 2);

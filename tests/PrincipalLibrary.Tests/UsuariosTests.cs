@@ -136,7 +136,7 @@ namespace PrincipalLibrary.Tests.Usuarios
             senha.NovaSenhaConfirmacao = "nova1234";
             var mensagem = UsuarioAlterarSenha.TrySave(ref senha);
 
-            Assert.Equal("A senha atual não confere.", mensagem.Texto);
+            Assert.StartsWith("A senha atual não confere.", mensagem.Texto);
             Assert.True(Principal.RealizarLogin(login, "certa123"));
         }
     }

@@ -1,7 +1,5 @@
 using System;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using CoreLibrary;
 using Csla;
 using PrincipalLibrary.Autenticacoes;
@@ -11,14 +9,8 @@ using Xunit;
 namespace PrincipalLibrary.Tests.WebServiceLogs
 {
     [Collection("Database")]
-    public class WebServiceLogsTests : IDisposable
+    public class WebServiceLogsTests
     {
-        private readonly CultureInfo _cultura = Thread.CurrentThread.CurrentCulture;
-
-        public WebServiceLogsTests() { Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR"); }
-
-        public void Dispose() { Thread.CurrentThread.CurrentCulture = _cultura; }
-
         private static string NovoMetodo() => "Metodo" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
         private static WebServiceLog Novo(string metodo, DateTime solicitacao, Guid autenticacaoId = default(Guid))
@@ -91,6 +83,7 @@ namespace PrincipalLibrary.Tests.WebServiceLogs
         [Fact]
         public void SearchByDayAndHoursFiltersTheList()
         {
+            using var cultura = new CulturaBrasileira();
             var metodo = NovoMetodo();
             var dia = new DateTime(2024, 7, 1);
             Novo(metodo, dia.AddHours(9));
