@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using CoreLibrary.Business;
@@ -52,20 +51,8 @@ namespace CoreLibrary.BusinessHistory
 
         private void SaveHistory(Dictionary<string, string> original, OperationTypes operation)
         {
-            List<HistoryLogPropertyValueInfo> changed = new List<HistoryLogPropertyValueInfo>();
-            Dictionary<string, string> current = Values();
-            foreach (PropertyInfo p in Properties())
-            {
-                string value = operation == OperationTypes.Delete ? string.Empty : current[p.Name], originalValue;
-                if (original == null || !original.TryGetValue(p.Name, out originalValue))
-                    originalValue = operation == OperationTypes.Create ? string.Empty : current[p.Name];
-                if (originalValue != value)
-                {
-                    DisplayNameAttribute dn = (DisplayNameAttribute)Attribute.GetCustomAttribute(p, typeof(DisplayNameAttribute), true);
-                    changed.Add(new HistoryLogPropertyValueInfo(p.Name, dn == null ? p.Name : dn.DisplayName, originalValue, value));
-                }
-            }
-            _fields = current;
+            var changed = HistoryLogChanges.Compare(this, Properties(), original, operation,
+                (name, displayName, originalValue, value) => new HistoryLogPropertyValueInfo(name, displayName, originalValue, value), out _fields);
             OnSaveHistory(changed.ToArray(), operation);
         }
 
@@ -76,7 +63,7 @@ namespace CoreLibrary.BusinessHistory
 
         private Dictionary<string, string> Values()
         {
-            return Properties().ToDictionary(p => p.Name, p => Convert.ToString(p.GetValue(this, null)) ?? string.Empty);
+            return HistoryLogChanges.Values(this, Properties());
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Reflection;
 using Csla;
 using CoreLibrary;
@@ -43,9 +42,7 @@ namespace OtimizaCsla.HistoryLogging
         /// <summary>Toma os valores atuais como base para as próximas alterações.</summary>
         public void StoreFields()
         {
-            _campos = new Dictionary<string, string>();
-            foreach (PropertyInfo p in Propriedades())
-                _campos[p.Name] = Valor(p);
+            _campos = HistoryLogChanges.Values(this, Propriedades());
         }
 
         /// <summary>Registra a exclusão feita fora do Save.</summary>
@@ -63,23 +60,8 @@ namespace OtimizaCsla.HistoryLogging
 
         private void Registrar(Dictionary<string, string> originais, OperationTypes operacao)
         {
-            var alteradas = new List<HistoryLogPropertyInfo>();
-            var atuais = new Dictionary<string, string>();
-            foreach (PropertyInfo p in Propriedades())
-            {
-                string atual = Valor(p), anterior;
-                atuais[p.Name] = atual;
-                if (originais == null || !originais.TryGetValue(p.Name, out anterior))
-                    anterior = operacao == OperationTypes.Create ? string.Empty : atual;
-                if (operacao == OperationTypes.Delete)
-                    atual = string.Empty;
-                if (anterior != atual)
-                {
-                    var dn = (DisplayNameAttribute)Attribute.GetCustomAttribute(p, typeof(DisplayNameAttribute), true);
-                    alteradas.Add(new HistoryLogPropertyInfo(p.Name, dn == null ? p.Name : dn.DisplayName, anterior, atual));
-                }
-            }
-            _campos = atuais;
+            var alteradas = HistoryLogChanges.Compare(this, Propriedades(), originais, operacao,
+                (nome, exibicao, anterior, atual) => new HistoryLogPropertyInfo(nome, exibicao, anterior, atual), out _campos);
             OnSaveHistory(alteradas.ToArray(), operacao);
         }
 
@@ -94,18 +76,6 @@ namespace OtimizaCsla.HistoryLogging
                 Type t = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(Guid) || t == typeof(DateTime) || t == typeof(decimal) || t == typeof(SmartDate))
                     yield return p;
-            }
-        }
-
-        private string Valor(PropertyInfo p)
-        {
-            try
-            {
-                return Convert.ToString(p.GetValue(this, null)) ?? string.Empty;
-            }
-            catch
-            {
-                return string.Empty;
             }
         }
     }
