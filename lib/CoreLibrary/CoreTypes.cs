@@ -7,7 +7,6 @@ namespace CoreLibrary
     /// </summary>
     public enum LogQueryType
     {
-        Select,
         Insert
     }
 
@@ -29,10 +28,7 @@ namespace CoreLibrary
     }
 
     /// <summary>
-    /// Identificador do contexto de um principal.
+    /// Principal que carrega um identificador de contexto.
     /// </summary>
-    public interface IPrincipalContextId
-    {
-        Guid ContextId { get; set; }
-    }
+    public interface IPrincipalContextId { }
 }

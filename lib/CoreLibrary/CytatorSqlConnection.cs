@@ -18,7 +18,7 @@ namespace CoreLibrary
 
         public CytatorSqlConnection(string[] connectionStrings)
         {
-            _connectionStrings = connectionStrings ?? new string[0];
+            _connectionStrings = connectionStrings;
             _connectionString = _connectionStrings.Length > 0 ? _connectionStrings[0] : string.Empty;
             _sqlConnection = new SqlConnection(_connectionString);
         }

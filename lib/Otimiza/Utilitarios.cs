@@ -47,7 +47,7 @@ namespace Otimiza
 
         public override string ToString()
         {
-            return _value ?? string.Empty;
+            return _value;
         }
     }
 

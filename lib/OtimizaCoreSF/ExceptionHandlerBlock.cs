@@ -13,9 +13,7 @@ namespace OtimizaCoreSF
 
         static Mensagem Catch(Exception ex)
         {
-            if (ex == null)
-                return new Mensagem(string.Empty);
-            while ((ex is TargetInvocationException || ex is AggregateException || ex.GetType().Name == "DataPortalException") && ex.InnerException != null)
+            while (ex is TargetInvocationException && ex.InnerException != null)
                 ex = ex.InnerException;
             if (ex is Csla.DatabaseConnectionException)
             {

@@ -13,7 +13,7 @@ namespace OtimizaCoreSF
 
         public Mensagem(string texto) : this(texto, null) { }
 
-        public Mensagem(string texto, Exception exception)
+        internal Mensagem(string texto, Exception exception)
         {
             Sucesso = false;
             Texto = texto ?? string.Empty;

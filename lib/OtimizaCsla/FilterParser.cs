@@ -19,10 +19,7 @@ namespace OtimizaCsla
 
         public static string Format(string format, params object[] args)
         {
-            object[] parsed = new object[args == null ? 0 : args.Length];
-            for (int i = 0; i < parsed.Length; i++)
-                parsed[i] = Parse(args[i] == null ? null : Convert.ToString(args[i]));
-            return string.Format(format, parsed);
+            return string.Format(format, Array.ConvertAll(args, a => (object)Parse(Convert.ToString(a))));
         }
     }
 }

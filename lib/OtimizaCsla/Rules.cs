@@ -30,28 +30,24 @@ namespace OtimizaCsla.Validation
         {
             string d = Digitos(text);
             if (d.Length != 11 || new string(d[0], 11) == d) return false;
-            return d[9] - '0' == Digito(d, 9, 10) && d[10] - '0' == Digito(d, 10, 11);
+            return d[9] - '0' == Digito(d, 9, 11) && d[10] - '0' == Digito(d, 10, 11);
         }
 
         internal static bool CnpjValido(string text)
         {
             string d = Digitos(text);
             if (d.Length != 14 || new string(d[0], 14) == d) return false;
-            return d[12] - '0' == DigitoCnpj(d, 12) && d[13] - '0' == DigitoCnpj(d, 13);
+            return d[12] - '0' == Digito(d, 12, 9) && d[13] - '0' == Digito(d, 13, 9);
         }
 
-        static int Digito(string d, int count, int weight)
+        /// <summary>
+        /// Dígito verificador (módulo 11) dos primeiros count dígitos, com pesos 2, 3... maxWeight da direita
+        /// para a esquerda, recomeçando em 2 depois de maxWeight.
+        /// </summary>
+        static int Digito(string d, int count, int maxWeight)
         {
             int sum = 0;
-            for (int i = 0; i < count; i++) sum += (d[i] - '0') * (weight - i);
-            int r = sum % 11;
-            return r < 2 ? 0 : 11 - r;
-        }
-
-        static int DigitoCnpj(string d, int count)
-        {
-            int sum = 0;
-            for (int i = 0; i < count; i++) sum += (d[i] - '0') * (2 + (count - 1 - i) % 8);
+            for (int i = 0; i < count; i++) sum += (d[i] - '0') * (2 + (count - 1 - i) % (maxWeight - 1));
             int r = sum % 11;
             return r < 2 ? 0 : 11 - r;
         }

@@ -21,8 +21,6 @@ namespace ReplicacaoLibrary
     {
         public static void ApplyTargetInsertUpdate(TableConfig config, SqlTransaction transaction, DataTable data, string connectionString)
         {
-            if (data == null || data.Rows.Count == 0)
-                return;
             if (transaction != null)
             {
                 Copiar(config, data, new SqlBulkCopy(transaction.Connection, SqlBulkCopyOptions.Default, transaction));

@@ -15,24 +15,23 @@ namespace Csla
             {
                 IPrincipal p = Thread.CurrentPrincipal;
                 if (p == null)
-                {
-                    p = new GenericPrincipal(new GenericIdentity(string.Empty), new string[0]);
-                    Thread.CurrentPrincipal = p;
-                }
+                    Thread.CurrentPrincipal = p = Unauthenticated();
                 return p;
             }
             set
             {
-                Thread.CurrentPrincipal = value ?? new GenericPrincipal(new GenericIdentity(string.Empty), new string[0]);
+                Thread.CurrentPrincipal = value ?? Unauthenticated();
             }
         }
+
+        private static IPrincipal Unauthenticated() => new GenericPrincipal(new GenericIdentity(string.Empty), new string[0]);
     }
 
     [Serializable]
     public class DatabaseConnectionException : Exception
     {
         public DatabaseConnectionException(IDbConnection connection, Exception innerException)
-            : base("Não foi possível conectar ao banco de dados" + (connection == null ? "" : " '" + connection.Database + "'") + ": " + innerException?.Message, innerException) { }
+            : base("Não foi possível conectar ao banco de dados '" + connection.Database + "': " + innerException.Message, innerException) { }
     }
 
     [Serializable]
@@ -44,7 +43,7 @@ namespace Csla
     [Serializable]
     public class DataReaderException : Exception
     {
-        public DataReaderException(Exception innerException) : base(innerException?.Message, innerException) { }
+        public DataReaderException(Exception innerException) : base(innerException.Message, innerException) { }
     }
 
     [Serializable]

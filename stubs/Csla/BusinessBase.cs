@@ -1,4 +1,4 @@
-// Stand-in for CSLA .NET (Csla.BusinessBase<T>, ReadOnlyBase<T>, CommandBase), written from its callers in this repository.
+// Stand-in for CSLA .NET (Csla.BusinessBase<T>, ReadOnlyBase<T>, CommandBase, RunLocal and NotUndoable), written from its callers in this repository.
 using System;
 using Csla.Core;
 using Csla.Data;
@@ -44,8 +44,6 @@ namespace Csla
         protected CommandBase() { }
 
         protected virtual void DataPortal_Execute() { throw new NotSupportedException("DataPortal_Execute"); }
-
-        internal void ExecuteCore() => DataPortal_Execute();
     }
 
     [AttributeUsage(AttributeTargets.Method)]

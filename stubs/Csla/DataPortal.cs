@@ -1,4 +1,4 @@
-// Stand-in for CSLA .NET (Csla.DataPortal, run locally), written from its callers in this repository.
+// Stand-in for CSLA .NET (Csla.DataPortal, run locally, and its event arguments), written from its callers in this repository.
 using System;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -6,7 +6,7 @@ using Csla.Core;
 
 namespace Csla
 {
-    public enum DataPortalOperations { Create, Fetch, Update, Delete, Execute }
+    public enum DataPortalOperations { Create, Fetch, Update, Delete }
 
     public class DataPortalEventArgs : EventArgs
     {
@@ -18,16 +18,7 @@ namespace Csla
     /// <summary>Creates the object and calls its DataPortal_XYZ method in this process; criteria are handed over as they are.</summary>
     public static class DataPortal
     {
-        public static T Create<T>()
-        {
-            T obj = New<T>();
-            if (obj is Core.BusinessBase bb)
-                bb.CreateCore();
-            else
-                Call(obj, "DataPortal_Create", null);
-            Complete(obj, DataPortalOperations.Create);
-            return obj;
-        }
+        public static T Create<T>() => Create<T>(null);
 
         public static T Create<T>(object criteria)
         {
@@ -51,16 +42,14 @@ namespace Csla
         /// <summary>Deletes through the DataPortal_Delete of the class that declares the criteria type.</summary>
         public static void Delete(object criteria)
         {
-            Type type = criteria.GetType().DeclaringType
-                ?? throw new ArgumentException("Criteria must be nested in its business class.", nameof(criteria));
-            object obj = Activator.CreateInstance(type, true);
+            object obj = Activator.CreateInstance(criteria.GetType().DeclaringType, true);
             Call(obj, "DataPortal_Delete", criteria);
             Complete(obj, DataPortalOperations.Delete);
         }
 
         public static T Execute<T>(T command) where T : CommandBase
         {
-            command.ExecuteCore();
+            Call(command, "DataPortal_Execute", null);
             return command;
         }
 
@@ -86,10 +75,10 @@ namespace Csla
             }
         }
 
-        /// <summary>The method whose parameter is the criteria type; else one that accepts it, (object) last.</summary>
+        /// <summary>Without criteria the method without parameters; else the one whose parameter is the criteria type, (object) last.</summary>
         private static MethodInfo Find(Type type, string name, Type criteriaType)
         {
-            MethodInfo fits = null, fallback = null;
+            MethodInfo fallback = null;
             for (Type t = type; t != null; t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -102,13 +91,11 @@ namespace Csla
                         continue;
                     }
                     if (ps.Length != 1) continue;
-                    Type p = ps[0].ParameterType;
-                    if (p == criteriaType) return m;
-                    if (p == typeof(object)) fallback = fallback ?? m;
-                    else if (p.IsAssignableFrom(criteriaType)) fits = fits ?? m;
+                    if (ps[0].ParameterType == criteriaType) return m;
+                    if (ps[0].ParameterType == typeof(object)) fallback = fallback ?? m;
                 }
             }
-            return fits ?? fallback;
+            return fallback;
         }
     }
 }

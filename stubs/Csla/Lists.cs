@@ -35,7 +35,7 @@ namespace Csla
         {
             C item = this[index];
             base.RemoveItem(index);
-            item.MarkDeletedCore();
+            item.Delete();
             if (!item.IsNew) _deletedList.Add(item);
         }
 

@@ -12,11 +12,7 @@ namespace Csla
         private DateTime _date;
         private bool _emptyIsMax;
 
-        public SmartDate(bool emptyIsMin)
-        {
-            _emptyIsMax = !emptyIsMin;
-            _date = emptyIsMin ? DateTime.MinValue : DateTime.MaxValue;
-        }
+        public SmartDate(bool emptyIsMin) : this(emptyIsMin ? DateTime.MinValue : DateTime.MaxValue, emptyIsMin) { }
 
         public SmartDate(DateTime value) : this(value, true) { }
 
@@ -30,7 +26,9 @@ namespace Csla
 
         public bool EmptyIsMin => !_emptyIsMax;
 
-        private bool IsEmpty => _date == (_emptyIsMax ? DateTime.MaxValue : DateTime.MinValue);
+        private DateTime Empty => _emptyIsMax ? DateTime.MaxValue : DateTime.MinValue;
+
+        private bool IsEmpty => _date == Empty;
 
         public DateTime Date
         {
@@ -44,7 +42,7 @@ namespace Csla
             set
             {
                 if (string.IsNullOrWhiteSpace(value))
-                    _date = _emptyIsMax ? DateTime.MaxValue : DateTime.MinValue;
+                    _date = Empty;
                 else if (DateTime.TryParse(value.Trim(), Culture, DateTimeStyles.None, out DateTime d))
                     _date = d;
                 else

@@ -161,6 +161,20 @@ namespace PrincipalLibrary.Tests.Contatos
         }
 
         [Fact]
+        public void DefinirContaTipo_SetsTypeAndNameAndMarksTheContactForSaving()
+        {
+            var tipo = ContatoTipo.New();
+            tipo.Codigo = "FO";
+            tipo.Descricao = Grupos.Unico("Fornecedor");
+            tipo = tipo.Save();
+            var contato = Novo(Grupos.Novo().Id, Dados.NovoCpf(), "Tipado");
+            contato.DefinirContaTipo(tipo.Id, tipo.Descricao);
+            Assert.Equal((tipo.Id, tipo.Descricao), (contato.ContatoTipo, contato.ContatoTipoString));
+            contato.Save();
+            Assert.Equal(tipo.Id, Contato.Get(contato.Id).ContatoTipo);
+        }
+
+        [Fact]
         public void ListValue_ListsTheGroupsContactsAsCpfAndName()
         {
             var grupo = Grupos.Novo().Id;

@@ -94,12 +94,21 @@ namespace PrincipalLibrary.Tests.ContatosTipos
         public void List_SaveAddsUpdatesAndRemoves()
         {
             var marca = Grupos.Unico("Lote");
-            var fica = Novo("F1", marca + " Fica");
-            var sai = Novo("S1", marca + " Sai");
+            var nova = ContatoTipoList.New();
+            foreach (var codigo in new[] { "F1", "S1" })
+            {
+                var tipo = ContatoTipo.New();
+                tipo.Codigo = codigo;
+                tipo.Descricao = marca + " " + codigo;
+                nova.Add(tipo);
+            }
+            nova.Save();
 
             var lista = ContatoTipoList.Get(Filtro(marca), false);
-            lista.Single(x => x.Id == fica.Id).Codigo = "F2";
-            lista.Remove(lista.Single(x => x.Id == sai.Id));
+            Assert.Equal(new[] { "F1", "S1" }, lista.Select(x => x.Codigo));
+            var sai = lista[1];
+            lista[0].Codigo = "F2";
+            lista.Remove(sai);
             var novo = ContatoTipo.New();
             novo.Codigo = "N1";
             novo.Descricao = marca + " Novo";

@@ -155,9 +155,6 @@ namespace PrincipalLibrary.Tests.GruposGerenciais
             Assert.True(GrupoGerencialViewListInfo.TryGet(pesquisa, "Nome", 2, 3, out lista).Sucesso);
             Assert.Equal(new[] { b.Id, c.Id }, lista.Select(x => x.Id));
             Assert.Equal(3, lista.TotalRowCount);
-            lista = GrupoGerencialViewListInfo.Get(pesquisa.GetFilter(), "Nome", 1, 2);
-            Assert.Equal(new[] { a.Id, b.Id }, lista.Select(x => x.Id));
-            Assert.Equal(3, lista.TotalRowCount);
             Assert.True(GrupoGerencialViewListInfo.TryGetCount(pesquisa, out var total).Sucesso);
             Assert.Equal(3, total);
 

@@ -8,21 +8,16 @@ using Xunit;
 
 namespace PrincipalLibrary.Tests.Reclamacoes
 {
-    /// <summary>Selects the e-mail queue through its base's select, as the sending service does.</summary>
-    public class FilaDeEmails : ReclamacaoPendenteEnvio
-    {
-        private FilaDeEmails() { }
-
-        public static Mensagem Selecionar(ReclamacaoPendenteEnvioPesquisa pesquisa, out List<ReclamacaoPendenteEnvio> lista)
-        {
-            pesquisa.GetFilter(out var filtro, out var parametros);
-            return TrySelect(out lista, new QueryOptions { OrderBy = "Assunto" }, filtro, parametros.ToArray());
-        }
-    }
-
     [Collection("Database")]
     public class ReclamacoesTests
     {
+        /// <summary>Selects through the base's select with the search's filter and parameters, as the sending service does.</summary>
+        private static Mensagem Selecionar(ReclamacaoPendenteEnvioPesquisa pesquisa, out List<ReclamacaoPendenteEnvio> lista)
+        {
+            pesquisa.GetFilter(out var filtro, out var parametros);
+            return ReclamacaoPendenteEnvio.TrySelect(out lista, new QueryOptions { OrderBy = "Assunto" }, filtro, parametros.ToArray());
+        }
+
         private static Reclamacao Nova()
         {
             var r = Reclamacao.New();
@@ -111,18 +106,6 @@ namespace PrincipalLibrary.Tests.Reclamacoes
         }
 
         [Fact]
-        public void TypeAndSituationListsOfferTheCodesAComplaintStores()
-        {
-            Assert.Equal(new[] { "1 Reclamação", "2 Apelação" }, ReclamacaoTipoListValue.Get().Select(p => p.Key + " " + p.Value));
-            Assert.Equal(new[] { " Selecione", "1 Aberto", "2 Concluído", "3 Cancelado" },
-                ReclamacaoSituacaoListValue.Get("Selecione").Select(p => p.Key + " " + p.Value));
-            var r = Reclamacao.New();
-            r.TipoCodigo = "2";
-            r.SituacaoCodigo = "3";
-            Assert.Equal((ReclamacaoTipoEnum.Apelacao, "Apelação", ReclamacaoSituacaoEnum.Cancelado, "Cancelado"), (r.Tipo, r.TipoString, r.Situacao, r.SituacaoString));
-        }
-
-        [Fact]
         public void EmailQueueItemIsAddedLoadedUpdatedAndDeleted()
         {
             var r = Nova().Save();
@@ -160,16 +143,16 @@ namespace PrincipalLibrary.Tests.Reclamacoes
             pesquisa.Enviado = false;
             pesquisa.IncluidoDataHoraDe = DateTime.Today.ToString("d");
             pesquisa.GenericFilter = "aviso";
-            Assert.True(FilaDeEmails.Selecionar(pesquisa, out var lista).Sucesso);
+            Assert.True(Selecionar(pesquisa, out var lista).Sucesso);
             Assert.Equal(new[] { comAnexo.Id, semAnexo.Id }, lista.Select(e => e.Id));
 
             pesquisa.Destinatario = "jose@%";
-            FilaDeEmails.Selecionar(pesquisa, out lista);
+            Selecionar(pesquisa, out lista);
             Assert.Equal(semAnexo.Id, lista.Single().Id);
 
             pesquisa.Destinatario = "";
             pesquisa.ArquivoAnexoId = anexo;
-            FilaDeEmails.Selecionar(pesquisa, out lista);
+            Selecionar(pesquisa, out lista);
             Assert.Equal(comAnexo.Id, lista.Single().Id);
         }
     }

@@ -71,6 +71,8 @@ namespace PrincipalLibrary.Tests.RelatoriosLogs
             var log = RelatorioLogViewListInfo.Get($"UsuarioLogin = '{usuario}'").Single();
             Assert.Equal(("Log", "Boletos", "mes=12", "10.0.0.2", "Relatorio"), (log.Descricao, log.Servico, log.Parametros, log.IpSolicitante, log.TipoServico));
             Assert.InRange(log.TempoProcessamento, 2, 3);
+            var inicio = new DateTime(2024, 5, 10, 10, 0, 0);
+            Assert.Equal(92.346f, RelatorioLog.ConverterToFloat(inicio, inicio.AddTicks(923456000)));
         }
 
         [Fact]

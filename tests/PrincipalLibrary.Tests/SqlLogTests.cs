@@ -8,21 +8,16 @@ using Xunit;
 
 namespace PrincipalLibrary.Tests.SqlLog
 {
-    /// <summary>Reads the SQL log through its base's select, as the log viewer does.</summary>
-    public class SqlLogLido : SqlLogInfo
-    {
-        private SqlLogLido() { }
-
-        public static Mensagem Selecionar(SqlLogPesquisa pesquisa, out List<SqlLogInfo> lista)
-        {
-            pesquisa.GetFilter(out var filtro, out var parametros);
-            return TrySelect(out lista, new QueryOptions { OrderBy = "SolicitacaoDataHora" }, filtro, parametros.ToArray());
-        }
-    }
-
     [Collection("Database")]
     public class SqlLogTests
     {
+        /// <summary>Selects through the base's select with the search's filter and parameters, as the log viewer does.</summary>
+        private static Mensagem Selecionar(SqlLogPesquisa pesquisa, out List<SqlLogInfo> lista)
+        {
+            pesquisa.GetFilter(out var filtro, out var parametros);
+            return SqlLogInfo.TrySelect(out lista, new QueryOptions { OrderBy = "SolicitacaoDataHora" }, filtro, parametros.ToArray());
+        }
+
         /// <summary>The command log is written by the data layer of other programs, not by this library.</summary>
         private static void Registrar(string aplicacao, DateTime solicitacao, string pilha)
         {
@@ -51,18 +46,18 @@ namespace PrincipalLibrary.Tests.SqlLog
                 HoraInicial = "09:00:00",
                 HoraFinal = "12:00:00"
             };
-            Assert.True(SqlLogLido.Selecionar(pesquisa, out var lista).Sucesso);
+            Assert.True(Selecionar(pesquisa, out var lista).Sucesso);
             Assert.Equal(new[] { dia.AddHours(10), dia.AddDays(2).AddHours(10) }, lista.Select(l => l.SolicitacaoDataHora));
             var log = lista[1];
             Assert.Equal((0.25f, 1, true, 2048L, "SELECT 1", (byte)2, true), (log.TempoProcessamento, log.NumeroRegistrosAfetados, log.RetornouDados,
                 log.BytesEnviados, log.ComandoSql, log.NumeroChaveamentos, log.PossuiPilhaExecucaoBool));
 
             pesquisa.SomenteComPilha = true;
-            SqlLogLido.Selecionar(pesquisa, out lista);
+            Selecionar(pesquisa, out lista);
             Assert.Equal(dia.AddDays(2).AddHours(10), lista.Single().SolicitacaoDataHora);
             pesquisa.SomenteComPilha = false;
             pesquisa.GenericFilter = "outra";
-            SqlLogLido.Selecionar(pesquisa, out lista);
+            Selecionar(pesquisa, out lista);
             Assert.Empty(lista);
         }
     }

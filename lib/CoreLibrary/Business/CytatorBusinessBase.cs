@@ -93,16 +93,14 @@ namespace CoreLibrary.Business
 
         private void DataPortal_Fetch(GetCriteria criteria)
         {
-            ProceduresAttribute procedures = CytatorData.Get<ProceduresAttribute>(GetType());
-            if (procedures == null || string.IsNullOrEmpty(procedures.Get))
-                throw new InvalidOperationException(string.Format(CoreTexts.ProcedureNaoInformada, "Get", GetType().Name));
+            string procedure = Procedure("Get", p => p.Get);
             PropertyInfo key = CytatorData.GetProperties(GetType()).First(p => CytatorData.Has<PrimaryKeyAttribute>(p));
 
             using (CytatorSqlConnection cn = CytatorData.Open(GetConnector()))
             using (CytatorSqlCommand cm = cn.CreateCommand())
             {
                 cm.CommandType = CommandType.StoredProcedure;
-                cm.CommandText = procedures.Get;
+                cm.CommandText = procedure;
                 cm.Parameters.AddWithValue("@" + key.Name, CytatorData.ToDbValue(criteria.Id));
                 SqlDataReader dr = cm.ExecuteReader();
                 using (SafeDataReader safe = new SafeDataReader(dr))
@@ -114,7 +112,7 @@ namespace CoreLibrary.Business
             OnFetched();
         }
 
-        protected static Mensagem TrySelect(out List<T> list, QueryOptions options, string filter, params object[] args)
+        public static Mensagem TrySelect(out List<T> list, QueryOptions options, string filter, params object[] args)
         {
             return CytatorData.Select(out list, options, filter, args, x => x.GetConnector(), x => x.OnFetched());
         }
@@ -150,13 +148,21 @@ namespace CoreLibrary.Business
             Execute("Delete", p => p.Delete, p => CytatorData.Has<PrimaryKeyAttribute>(p));
         }
 
-        private void Execute(string operation, Func<ProceduresAttribute, string> procedure, Func<PropertyInfo, bool> parameter)
+        /// <summary>
+        /// O nome da procedure da operação no atributo [Procedures] da classe.
+        /// </summary>
+        private string Procedure(string operation, Func<ProceduresAttribute, string> procedure)
         {
             ProceduresAttribute procedures = CytatorData.Get<ProceduresAttribute>(GetType());
             string name = procedures == null ? null : procedure(procedures);
             if (string.IsNullOrEmpty(name))
                 throw new InvalidOperationException(string.Format(CoreTexts.ProcedureNaoInformada, operation, GetType().Name));
+            return name;
+        }
 
+        private void Execute(string operation, Func<ProceduresAttribute, string> procedure, Func<PropertyInfo, bool> parameter)
+        {
+            string name = Procedure(operation, procedure);
             IEnumerable<PropertyInfo> properties = CytatorData.GetProperties(GetType())
                 .Where(p => p.CanRead && !CytatorData.Has<IgnoreAttribute>(p) && parameter(p));
             _rowsAffected = CytatorData.Execute(this, GetConnector(), name, properties, ex => CheckDataBaseRules(new CheckDatabaseRulesEventArgs(ex)));

@@ -15,7 +15,7 @@ namespace CoreLibrary.Business
     {
         public abstract CytatorSqlConnector GetConnector();
 
-        protected static Mensagem TrySelect(out List<T> list, QueryOptions options, string filter, params object[] args)
+        public static Mensagem TrySelect(out List<T> list, QueryOptions options, string filter, params object[] args)
         {
             return CytatorData.Select(out list, options, filter, args, x => x.GetConnector(), null);
         }

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -59,20 +58,6 @@ namespace CoreLibrary.DataAccess
             return value;
         }
 
-        private static object ToPropertyValue(object value, Type type)
-        {
-            if (type.IsInstanceOfType(value))
-                return value;
-            type = Nullable.GetUnderlyingType(type) ?? type;
-            if (type.IsEnum)
-                return value is string ? Enum.Parse(type, (string)value, true) : Enum.ToObject(type, value);
-            if (type == typeof(Guid))
-                return new Guid(value.ToString());
-            if (type == typeof(string))
-                return Convert.ToString(value, CultureInfo.CurrentCulture);
-            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-        }
-
         internal static CytatorSqlConnection Open(CytatorSqlConnector connector)
         {
             CytatorSqlConnection cn = connector.CreateConnection();
@@ -101,7 +86,6 @@ namespace CoreLibrary.DataAccess
                 ViewAttribute view = Get<ViewAttribute>(typeof(T));
                 if (view == null)
                     throw new InvalidOperationException(string.Format(CoreTexts.ViewNaoInformada, typeof(T).Name));
-                options = options ?? new QueryOptions();
 
                 using (CytatorSqlConnection cn = Open(connector(Create<T>())))
                 using (CytatorSqlCommand cm = cn.CreateCommand())
@@ -154,7 +138,7 @@ namespace CoreLibrary.DataAccess
             {
                 object value = dr[p.Name];
                 if (!(value is DBNull))
-                    p.GetSetMethod(true).Invoke(item, new[] { ToPropertyValue(value, p.PropertyType) });
+                    p.GetSetMethod(true).Invoke(item, new[] { value });
             }
         }
 

@@ -35,7 +35,7 @@ namespace OtimizaCsla.HistoryLogging
             OperationTypes operacao = IsDeleted ? OperationTypes.Delete : IsNew ? OperationTypes.Create : OperationTypes.Update;
             Dictionary<string, string> originais = operacao == OperationTypes.Create ? null : _campos;
             T salvo = base.Save();
-            ((HistoryLogBusinessBase<T>)salvo).Registrar(originais, operacao);
+            Registrar(originais, operacao);
             return salvo;
         }
 
@@ -69,7 +69,7 @@ namespace OtimizaCsla.HistoryLogging
         {
             foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!p.CanRead || p.GetIndexParameters().Length > 0 || p.GetGetMethod() == null
+                if (p.GetIndexParameters().Length > 0 || p.GetGetMethod() == null
                     || !typeof(HistoryLogBusinessBase<T>).IsAssignableFrom(p.DeclaringType) || p.DeclaringType == typeof(HistoryLogBusinessBase<T>)
                     || Attribute.IsDefined(p, typeof(NotNotifyPropertyChangeAttribute), true))
                     continue;

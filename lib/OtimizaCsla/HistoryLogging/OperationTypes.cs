@@ -52,7 +52,7 @@ namespace OtimizaCsla.HistoryLogging
     [Serializable]
     public class HistoryLogPropertyInfo
     {
-        public HistoryLogPropertyInfo(string propertyName, string displayName, string originalValueString, string valueString)
+        internal HistoryLogPropertyInfo(string propertyName, string displayName, string originalValueString, string valueString)
         {
             PropertyName = propertyName;
             DisplayName = displayName;

@@ -1,4 +1,4 @@
-// Stand-in for CSLA .NET (Csla.Core.BusinessBase), written from its callers in this repository.
+// Stand-in for CSLA .NET (Csla.Core.BusinessBase, IReportTotalRowCount), written from its callers in this repository.
 using System;
 using System.ComponentModel;
 using Csla.Data;
@@ -58,11 +58,9 @@ namespace Csla.Core
 
         protected void MarkOld() { _isNew = false; _isDirty = false; }
         protected void MarkNew() { _isNew = true; _isDirty = true; _isDeleted = false; }
-        protected void MarkDeleted() { _isDeleted = true; _isDirty = true; }
-        internal void MarkDeletedCore() => MarkDeleted();
 
         /// <summary>Marks the object for deletion by the next Save.</summary>
-        public void Delete() => MarkDeleted();
+        public void Delete() { _isDeleted = true; _isDirty = true; }
 
         /// <summary>No undo levels are ever opened, so there is nothing to commit.</summary>
         public void ApplyEdit() { }
@@ -82,7 +80,7 @@ namespace Csla.Core
             OnPropertyChanged(string.Empty);
         }
 
-        protected virtual void OnPropertyChanged(string propertyName)
+        private void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
@@ -122,8 +120,6 @@ namespace Csla.Core
             }
             DataPortal_OnDataPortalInvokeComplete(new DataPortalEventArgs(DataPortalOperations.Update));
         }
-
-        internal void CreateCore() => DataPortal_Create();
 
         void IPortalTarget.SetHasData(bool value) => _hasData = value;
         void IPortalTarget.Fetched() => MarkOld();

@@ -35,11 +35,8 @@ namespace Csla.Data
         public decimal GetDecimal(string name) { int i = Ordinal(name, out bool n); return n ? 0m : _dr.GetDecimal(i); }
         public double GetDouble(string name) { int i = Ordinal(name, out bool n); return n ? 0d : _dr.GetDouble(i); }
 
-        public SmartDate GetSmartDate(string name, bool emptyIsMin)
-        {
-            int i = Ordinal(name, out bool n);
-            return n ? new SmartDate(emptyIsMin) : new SmartDate(_dr.GetDateTime(i), emptyIsMin);
-        }
+        /// <summary>The date as the reader returns it (SqlClient: DateTimeKind.Unspecified).</summary>
+        public SmartDate GetSmartDate(string name, bool emptyIsMin) => GetSmartDate(name, emptyIsMin, DateTimeKind.Unspecified);
 
         public SmartDate GetSmartDate(string name, bool emptyIsMin, DateTimeKind kind)
         {
@@ -54,38 +51,21 @@ namespace Csla.Data
     public class ObjectAdapter
     {
         /// <summary>One column per listed property, in list order, typed from the property, and one row per item.
-        /// With onlyListed false the other public properties follow the listed ones.</summary>
+        /// The list is never empty and names every column wanted (onlyListed is always true).</summary>
         public void Fill(DataTable dt, object source, List<string> columns, bool onlyListed)
         {
             var items = new List<object>();
             foreach (object item in (IEnumerable)source) items.Add(item);
-            Type type = items.Count > 0 ? items[0].GetType() : null;
-            if (type == null) foreach (Type t in source.GetType().GetInterfaces())
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IEnumerable<>)) type = t.GetGenericArguments()[0];
-            var names = new List<string>(columns);
-            if (!onlyListed && type != null)
-                foreach (PropertyInfo p in type.GetProperties())
-                    if (!names.Contains(p.Name) && p.CanRead && p.GetIndexParameters().Length == 0) names.Add(p.Name);
-            var props = new List<PropertyInfo>();
-            foreach (string name in names)
-            {
-                PropertyInfo p = Array.Find(type.GetProperties(), x => x.Name == name)
-                    ?? throw new ArgumentException("Propriedade não encontrada: " + name);
-                props.Add(p);
-                if (!dt.Columns.Contains(name))
-                {
-                    Type ct = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
-                    dt.Columns.Add(name, ct == typeof(SmartDate) ? typeof(DateTime) : ct);
-                }
-            }
+            PropertyInfo[] all = items[0].GetType().GetProperties();
+            List<PropertyInfo> props = columns.ConvertAll(name => Array.Find(all, x => x.Name == name)
+                ?? throw new ArgumentException("Propriedade não encontrada: " + name));
+            foreach (PropertyInfo p in props)
+                dt.Columns.Add(p.Name, p.PropertyType);
             foreach (object item in items)
             {
                 DataRow row = dt.NewRow();
-                for (int i = 0; i < props.Count; i++)
-                {
-                    object v = props[i].GetValue(item, null);
-                    row[names[i]] = v is SmartDate sd ? sd.DBValue : v ?? DBNull.Value;
-                }
+                foreach (PropertyInfo p in props)
+                    row[p.Name] = p.GetValue(item, null) ?? DBNull.Value;
                 dt.Rows.Add(row);
             }
         }

@@ -19,9 +19,7 @@ namespace CoreLibrary.Business.Core
             {
                 StringMaxLengthAttribute a = (StringMaxLengthAttribute)Attribute.GetCustomAttribute(p, typeof(StringMaxLengthAttribute), true);
                 if (a != null)
-                    rules.AddRule(CommonRules.StringMaxLength, a.ErrorMessage == null
-                        ? new CommonRules.MaxLengthRuleArgs(p.Name, a.MaxLength)
-                        : new CommonRules.MaxLengthRuleArgs(p.Name, a.MaxLength, a.ErrorMessage));
+                    rules.AddRule(CommonRules.StringMaxLength, new CommonRules.MaxLengthRuleArgs(p.Name, a.MaxLength, a.ErrorMessage));
             }
         }
     }
