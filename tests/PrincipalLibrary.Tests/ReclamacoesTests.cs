@@ -106,6 +106,14 @@ namespace PrincipalLibrary.Tests.Reclamacoes
         }
 
         [Fact]
+        public void TypeAndSituationListsOfferTheCodesAComplaintStores()
+        {
+            Assert.Equal(new[] { "1 Reclamação", "2 Apelação" }, ReclamacaoTipoListValue.Get().Select(p => p.Key + " " + p.Value));
+            Assert.Equal(new[] { " Selecione", "1 Aberto", "2 Concluído", "3 Cancelado" },
+                ReclamacaoSituacaoListValue.Get("Selecione").Select(p => p.Key + " " + p.Value));
+        }
+
+        [Fact]
         public void EmailQueueItemIsAddedLoadedUpdatedAndDeleted()
         {
             var r = Nova().Save();
