@@ -66,7 +66,7 @@ CREATE PROCEDURE dbo.Storage_WebServiceLog_ObterNomeBanco
 AS
 BEGIN
 	SET NOCOUNT ON
-	SET @DatabaseName = 'RestWSLog'
+	SET @DatabaseName = DB_NAME()
 END
 GO
 CREATE PROCEDURE dbo.Storage_WebServiceLog_Get

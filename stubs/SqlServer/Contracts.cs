@@ -5,10 +5,10 @@ namespace SqlServerStandIn;
 /// <summary>The SQL Server types that cross the wire, as declared by columns and parameters.</summary>
 public enum SqlType
 {
-    UniqueIdentifier, NVarChar, VarChar, NChar, Char, NText, Text,
-    Int, BigInt, SmallInt, TinyInt, Bit,
-    DateTime, Date, Decimal, Money, Float, Real,
-    VarBinary, Binary, Image, Timestamp
+    UniqueIdentifier, NVarChar, VarChar,
+    Int, BigInt, TinyInt, Bit,
+    DateTime, Decimal, Float, Real,
+    VarBinary, Binary, Timestamp
 }
 
 /// <summary>A column of a result set or of a table. Length: chars for text, bytes for binary, -1 for max.</summary>
@@ -22,7 +22,7 @@ public sealed class ColumnInfo
     public bool Nullable = true;
 }
 
-/// <summary>A parameter of an RPC call. Value: null for NULL, else Guid, string, int, long, short, byte, bool,
+/// <summary>A parameter of an RPC call. Value: null for NULL, else Guid, string, int, long, byte, bool,
 /// DateTime, decimal, double, float or byte[] as Type says. Name keeps its '@'.</summary>
 public sealed class Parameter
 {
@@ -48,15 +48,11 @@ public sealed class ResultSetItem : ResultItem
 /// <summary>Rows touched by an INSERT, UPDATE or DELETE (DONE with a count).</summary>
 public sealed class RowCountItem : ResultItem { public long Count; }
 
-/// <summary>An error as SQL Server raises it (number 50000 for RAISERROR, 2627/2601 unique, 547 reference).</summary>
+/// <summary>An error with SQL Server's number (50000 for RAISERROR, 2627 unique, 547 reference).</summary>
 public sealed class ErrorItem : ResultItem
 {
     public int Number;
-    public byte State = 1;
-    public byte Class = 16;
     public string Message;
-    public string Procedure = "";
-    public int Line = 1;
 }
 
 /// <summary>The RETURN value of a procedure called by RPC.</summary>

@@ -10,9 +10,8 @@ namespace SqlServerStandIn;
 sealed class Key
 {
     public string Name;
-    public int Kind; // 0 primary key, 1 unique constraint, 2 unique index
+    public bool Primary;
     public List<string> Cols;
-    public BooleanExpression Filter;
 }
 
 sealed class Fk
@@ -32,13 +31,6 @@ sealed class Table
     public ColumnInfo Col(string name) => Cols.FirstOrDefault(c => c.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
 }
 
-sealed class View
-{
-    public string Db, Name;
-    public ViewStatementBody Body;
-    public Query Cached;
-}
-
 sealed class Proc
 {
     public string Db, Name;
@@ -49,7 +41,7 @@ sealed class Database
 {
     public string Name;
     public Dictionary<string, Table> Tables = new(StringComparer.OrdinalIgnoreCase);
-    public Dictionary<string, View> Views = new(StringComparer.OrdinalIgnoreCase);
+    public Dictionary<string, Query> Views = new(StringComparer.OrdinalIgnoreCase);
     public Dictionary<string, Proc> Procs = new(StringComparer.OrdinalIgnoreCase);
 }
 
@@ -66,27 +58,12 @@ public sealed class Engine : ISqlEngine
         Db = new SqliteConnection("Data Source=:memory:");
         Db.Open();
         Db.CreateCollation("CI", (string a, string b) => Types.Compare(a, b));
-        Db.CreateFunction("upper", (string s) => s?.ToUpperInvariant(), true);
-        Db.CreateFunction("lower", (string s) => s?.ToLowerInvariant(), true);
         Db.CreateFunction("getdate", () => DateTime.Now.ToString(Types.DateFormat), false);
-        Db.CreateFunction("getutcdate", () => DateTime.UtcNow.ToString(Types.DateFormat), false);
         Db.CreateFunction("newid", () => Guid.NewGuid().ToString("D").ToUpperInvariant(), false);
-        Db.CreateFunction("ssrv", () => NextRowVersion(), false);
         Db.CreateFunction("sslen", (string s) => s == null ? (long?)null : s.TrimEnd(' ').Length, true);
-        Db.CreateFunction("ssright", (string s, long? n) => s == null || n == null ? null : s.Substring(Math.Max(0, s.Length - (int)Math.Max(0, n.Value))), true);
-        Db.CreateFunction("ssreplace", (string s, string a, string b) =>
-            s == null || a == null || b == null ? null : a.Length == 0 ? s : Regex.Replace(s, Regex.Escape(a), b.Replace("$", "$$"), RegexOptions.IgnoreCase), true);
-        Db.CreateFunction("sscharindex", (string f, string s, long? start) =>
-            f == null || s == null ? (long?)null : s.IndexOf(f, Math.Max(0, (int)(start ?? 1) - 1) is var i && i <= s.Length ? i : s.Length,
-                StringComparison.OrdinalIgnoreCase) + 1, true);
-        Db.CreateFunction("sslike", (string v, string p, string e) => v == null || p == null ? (long?)null : Types.Like(v, p, e) ? 1 : 0, true);
-        Db.CreateFunction("sscast", (object v, long from, long fromScale, long to, long len, long scale, long style) => Guard(() =>
-            Types.Conv(v is DBNull ? null : v, from < 0 ? null : Types.Make((SqlType)from, -1, 38, (byte)fromScale), Types.Make((SqlType)to, (int)len, 38, (byte)scale), (int)style)), true);
-        Db.CreateFunction("ssdateadd", (string part, long? n, string d) => Guard(() => n == null || d == null ? null
-            : Types.AddPart(part, n.Value, Types.ParseDate(d)).ToString(Types.DateFormat)), true);
-        Db.CreateFunction("ssdatediff", (string part, string a, string b) => Guard(() => a == null || b == null ? (long?)null
-            : Types.DiffPart(part, Types.ParseDate(a), Types.ParseDate(b))), true);
-        Db.CreateFunction("ssdatepart", (string part, string d) => Guard(() => d == null ? (long?)null : Types.DatePart(part, Types.ParseDate(d))), true);
+        Db.CreateFunction("sslike", (string v, string p) => v == null || p == null ? (long?)null : Types.Like(v, p) ? 1 : 0, true);
+        Db.CreateFunction("sscast", (object v, long from, long fromScale, long to, long len, long scale) => Guard(() =>
+            Types.Conv(v is DBNull ? null : v, from < 0 ? null : Types.Make((SqlType)from, -1, 38, (byte)fromScale), Types.Make((SqlType)to, (int)len, 38, (byte)scale))), true);
         Dbs["master"] = new Database { Name = "master" };
     }
 
@@ -118,7 +95,7 @@ public sealed class Engine : ISqlEngine
         foreach (var batch in Regex.Split(text, @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
         {
             if (batch.Trim().Length == 0) continue;
-            var errors = session.ExecuteBatch(batch).OfType<ErrorItem>().Where(e => e.Class > 10).ToList();
+            var errors = session.ExecuteBatch(batch).OfType<ErrorItem>().ToList();
             if (errors.Count > 0)
                 throw new InvalidOperationException($"Msg {errors[0].Number}: {errors[0].Message}\nin batch:\n{batch.Trim()}");
         }
@@ -134,21 +111,14 @@ public sealed class Engine : ISqlEngine
     {
         var script = (TSqlScript)_parser.Parse(new StringReader(sql), out var errors);
         if (errors.Count > 0)
-            throw new SqlErr(errors[0].Number is >= 46000 and < 47000 ? 102 : errors[0].Number, errors[0].Message);
+            throw new SqlErr(102, $"Syntax error at line {errors[0].Line}, column {errors[0].Column}.");
         return script.Batches.SelectMany(b => b.Statements).ToList();
     }
 
-    internal Database Database(string name, bool required = true) =>
-        Dbs.TryGetValue(name, out var d) ? d
-        : required ? throw new SqlErr(911, $"Database '{name}' does not exist. Make sure that the name is entered correctly.") : null;
+    internal Database Database(string name) =>
+        Dbs.TryGetValue(name, out var d) ? d : throw new SqlErr(911, $"No database '{name}'.");
 
     internal Table FindTable(string db, string name) => Dbs.TryGetValue(db, out var d) && d.Tables.TryGetValue(name, out var t) ? t : null;
-
-    internal void Invalidate()
-    {
-        foreach (var d in Dbs.Values)
-            foreach (var v in d.Views.Values) v.Cached = null;
-    }
 
     /// <summary>Runs SQLite SQL with named parameters; returns the rows (DBNull as null).</summary>
     internal List<object[]> Rows(string sql, IEnumerable<KeyValuePair<string, object>> args = null) => Sqlite(sql, () =>
@@ -178,7 +148,7 @@ public sealed class Engine : ISqlEngine
         catch (SqliteException) when (_functionError != null) { throw _functionError; }
         catch (SqliteException e) when (e.SqliteErrorCode == 19 && Regex.Match(e.Message, @"NOT NULL constraint failed: (.*)\.([^.']+)") is { Success: true } m)
         {
-            throw new SqlErr(515, $"Cannot insert the value NULL into column '{m.Groups[2].Value}', table '{m.Groups[1].Value.Replace(".", ".dbo.")}'; column does not allow nulls. {(sql.StartsWith("UPDATE") ? "UPDATE" : "INSERT")} fails.", true);
+            throw new SqlErr(515, $"Column '{m.Groups[2].Value}' of '{m.Groups[1].Value}' takes no NULL.");
         }
     }
 

@@ -1,5 +1,5 @@
 // SQL Server stand-in: the TDS listener and one connection's message loop (PRELOGIN, LOGIN7, batches, RPC,
-// attention, bulk load, transaction manager requests), as Mono's System.Data.SqlClient speaks them.
+// attention, bulk load), as Mono's System.Data.SqlClient speaks them.
 using System.Buffers.Binary;
 using System.Net;
 using System.Net.Sockets;
@@ -50,8 +50,6 @@ sealed class TdsConnection
     string loginDatabase = "";
     ISqlSession session;
     string bulkTable;
-    int tranCount;
-    long tranId;
 
     public TdsConnection(ISqlEngine engine, TcpClient client, int spid)
     {
@@ -122,7 +120,7 @@ sealed class TdsConnection
         var w = new TdsWriter();
         if (type == 18) { PreLogin(w); return w; }
         if (type == 16) { Login(w, data); return w; }
-        if ((status & 0x18) != 0) Reset(w, (status & 0x10) != 0);
+        if ((status & 0x08) != 0) Reset(w);
         try
         {
             var r = new TdsReader(data);
@@ -135,7 +133,6 @@ sealed class TdsConnection
                 case 3: r.SkipAllHeaders(); Rpc(w, r); break;
                 case 6: DoneToken(w, Done, Attn, 0, 0); break;
                 case 7: BulkLoad(w, r); break;
-                case 14: r.SkipAllHeaders(); Transaction(w, r); break;
                 default: throw new NotSupportedException($"TDS message type {type}");
             }
         }
@@ -175,7 +172,7 @@ sealed class TdsConnection
         try { session = engine.OpenSession(loginDatabase); }
         catch (Exception e)
         {
-            ErrorToken(w, new ErrorItem { Number = 4060, Class = 11, Message = $"Cannot open database \"{loginDatabase}\" requested by the login. The login failed. {e.Message}" });
+            ErrorToken(w, new ErrorItem { Number = 4060, Message = $"Login to database '{loginDatabase}' refused: {e.Message}" });
             DoneToken(w, Done, Error, 0, 0);
             return;
         }
@@ -194,16 +191,10 @@ sealed class TdsConnection
         DoneToken(w, Done, 0, 0, 0);
     }
 
-    // sp_reset_connection: a fresh session, unless the pooled connection still holds a transaction it must keep.
-    void Reset(TdsWriter w, bool keepTransaction)
+    // sp_reset_connection: a fresh session for a connection taken again from the pool.
+    void Reset(TdsWriter w)
     {
-        if (!keepTransaction || tranCount == 0)
-        {
-            if (tranCount > 0) Run(() => session.ExecuteBatch("ROLLBACK TRANSACTION"));
-            (session as IDisposable)?.Dispose();
-            session = engine.OpenSession(loginDatabase);
-            tranCount = 0;
-        }
+        session = engine.OpenSession(loginDatabase);
         bulkTable = null;
         w.Sized(0xE3, () => { w.Byte(18); w.Byte(0); w.Byte(0); });
     }
@@ -227,7 +218,7 @@ sealed class TdsConnection
         var items = new List<ResultItem>();
         var count = new ResultSetItem();
         count.Columns.Add(new ColumnInfo { Name = "", Type = SqlType.Int });
-        count.Rows.Add(new object[] { tranCount });
+        count.Rows.Add(new object[] { 0 });
         items.Add(count);
         var meta = Run(() => session.ExecuteBatch("SELECT TOP 0 * FROM " + table));
         items.AddRange(meta);
@@ -255,9 +246,9 @@ sealed class TdsConnection
             {
                 var p = new Parameter { Name = r.BVarChar() };
                 p.IsOutput = (r.Byte() & 1) != 0;
-                var t = WireType.Read(r, false);
+                var t = WireType.Read(r);
                 (p.Type, p.Length, p.Precision, p.Scale) = (t.Type, t.Length, t.Precision, t.Scale);
-                p.Value = t.ReadValue(r, false);
+                p.Value = t.ReadValue(r);
                 parameters.Add(p);
             }
             if (!r.End) r.Byte();
@@ -266,11 +257,7 @@ sealed class TdsConnection
         }
     }
 
-    static string ProcName(int id) => id switch
-    {
-        10 => "sp_executesql", 11 => "sp_prepare", 12 => "sp_execute", 13 => "sp_prepexec", 15 => "sp_unprepare",
-        _ => "sp_procid_" + id,
-    };
+    static string ProcName(int id) => id == 10 ? "sp_executesql" : throw new NotSupportedException($"RPC procedure id {id}");
 
     void BulkLoad(TdsWriter w, TdsReader r)
     {
@@ -287,50 +274,17 @@ sealed class TdsConnection
                 {
                     r.Int();
                     int flags = r.UShort();
-                    var t = WireType.Read(r, true);
+                    var t = WireType.Read(r);
                     types.Add(t);
                     columns.Add(new ColumnInfo { Name = r.BVarChar(), Type = t.Type, Length = t.Length, Precision = t.Precision, Scale = t.Scale, Nullable = (flags & 1) != 0 });
                 }
             }
-            else if (token == 0xD1) rows.Add(types.Select(t => t.ReadValue(r, true)).ToArray());
+            else if (token == 0xD1) rows.Add(types.Select(t => t.ReadValue(r)).ToArray());
             else break;
         }
         var table = bulkTable;
         bulkTable = null;
         Results(w, Run(() => session.BulkInsert(table, columns, rows)), false);
-    }
-
-    void Transaction(TdsWriter w, TdsReader r)
-    {
-        int request = r.UShort();
-        string sql = null, name = "";
-        int env = 0;
-        switch (request)
-        {
-            case 5: r.Byte(); name = r.BVarChar(); sql = "BEGIN TRANSACTION"; env = 8; break;
-            case 7: name = r.BVarChar(); sql = "COMMIT TRANSACTION"; env = 9; break;
-            case 8:
-                name = r.BVarChar();
-                sql = "ROLLBACK TRANSACTION" + (name.Length > 0 ? " " + name : "");
-                env = name.Length > 0 ? 0 : 10;
-                break;
-            case 9: name = r.BVarChar(); sql = "SAVE TRANSACTION " + name; break;
-        }
-        var items = sql == null ? new List<ResultItem>() : Run(() => session.ExecuteBatch(sql));
-        var errors = items.OfType<ErrorItem>().ToList();
-        foreach (var e in errors) ErrorToken(w, e);
-        if (errors.Count == 0 && env != 0)
-        {
-            if (env == 8) { tranCount = 1; tranId++; } else tranCount = 0;
-            var id = BitConverter.GetBytes(tranId);
-            w.Sized(0xE3, () =>
-            {
-                w.Byte((byte)env);
-                if (env == 8) { w.Byte(8); w.Bytes(id); w.Byte(0); }
-                else { w.Byte(0); w.Byte(8); w.Bytes(id); }
-            });
-        }
-        DoneToken(w, Done, errors.Count > 0 ? Error : 0, 0, 0);
     }
 
     List<ResultItem> Run(Func<List<ResultItem>> call)
@@ -384,7 +338,6 @@ sealed class TdsConnection
                     break;
                 case ErrorItem e:
                     ErrorToken(w, e);
-                    if (e.Class <= 10) break;
                     error = true;
                     (lastDone, lastStatus) = (w.Length, More | Error);
                     DoneToken(w, done, More | Error, 0, 0);
@@ -442,15 +395,16 @@ sealed class TdsConnection
         w.Long(count);
     }
 
-    static void ErrorToken(TdsWriter w, ErrorItem e) => w.Sized(e.Class <= 10 ? (byte)0xAB : (byte)0xAA, () =>
+    // ERROR: number, state 1, class 16, message, server, no procedure, line 1.
+    static void ErrorToken(TdsWriter w, ErrorItem e) => w.Sized(0xAA, () =>
     {
         w.Int(e.Number);
-        w.Byte(e.State);
-        w.Byte(e.Class);
+        w.Byte(1);
+        w.Byte(16);
         w.UsVarChar(e.Message);
         w.BVarChar("SQLSTANDIN");
-        w.BVarChar(e.Procedure);
-        w.Int(e.Line);
+        w.BVarChar("");
+        w.Int(1);
     });
 
     static void EnvChange(TdsWriter w, byte type, string now, string old) => w.Sized(0xE3, () =>

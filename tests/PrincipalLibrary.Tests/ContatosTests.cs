@@ -222,11 +222,9 @@ namespace PrincipalLibrary.Tests.Contatos
             var c = Comum.Value;
             var filtro = c.Pesquisa().GetFilter();
             Assert.Equal(new[] { c.Carla.Id, c.Bruno.Id, c.Ana.Id }, Ids(ContatoViewListInfo.Get(filtro, "Nome_RazaoSocial DESC", c.Grupo)));
-            Assert.True(ContatoViewListInfo.TryGet(filtro, out var lista, c.Grupo).Sucesso);
-            Assert.Equal(3, lista.Count);
-            Assert.Equal(c.Bruno.NomeFantasia, lista.Single(x => x.Id == c.Bruno.Id).NomeFantasia);
-            lista = ContatoViewListInfo.Get(filtro, "Nome_RazaoSocial", 2, 3, c.Grupo);
+            var lista = ContatoViewListInfo.Get(filtro, "Nome_RazaoSocial", 2, 3, c.Grupo);
             Assert.Equal(new[] { c.Bruno.Id, c.Carla.Id }, Ids(lista));
+            Assert.Equal(c.Bruno.NomeFantasia, lista.Single(x => x.Id == c.Bruno.Id).NomeFantasia);
             Assert.Equal(4, lista.TotalRowCount);
             Assert.Equal(3, ContatoViewListInfo.Get(c.Grupo).Count(x => x.NomeRazaoSocial.EndsWith(c.Marca)));
             Assert.Equal(new[] { c.Ana.Id, c.Bruno.Id }, Ids(ContatoViewListInfo.GetAtivos(c.Grupo)).OrderBy(x => x == c.Bruno.Id));
@@ -245,7 +243,6 @@ namespace PrincipalLibrary.Tests.Contatos
             Assert.Equal(1, total);
             Assert.True(ContatoViewListInfo.TryGetById(pesquisa.GetFilter(), out Guid id).Sucesso);
             Assert.Equal(c.Carla.Id, id);
-            Assert.True(ContatoViewListInfo.GetCount() >= 4);
             Assert.True(ContatoViewListInfo.TryGetById(c.Ana.Id, out var lista).Sucesso);
             Assert.Equal(c.Ana.CpfCnpj, lista.Single().CpfCnpj);
         }

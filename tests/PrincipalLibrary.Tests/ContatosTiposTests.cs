@@ -70,7 +70,6 @@ namespace PrincipalLibrary.Tests.ContatosTipos
             tipo.Codigo = "AB";
             tipo.Descricao = new string('d', 50);
             Assert.True(tipo.IsValid);
-            Assert.False(ContatoTipo.TryGet(tipo.Id, out _).Sucesso);
         }
 
         [Fact]

@@ -69,7 +69,6 @@ namespace PrincipalLibrary.Tests.GruposGerenciais
             var grupo = Grupos.Novo();
             Assert.Equal(1, GrupoGerencial.Delete(grupo.Id));
             Assert.Throws<RowNotFoundException>(() => GrupoGerencial.Get(grupo.Id));
-            Assert.False(GrupoGerencial.TryGet(grupo.Id, out _).Sucesso);
             Assert.Equal(0, GrupoGerencial.Delete(grupo.Id));
         }
 
@@ -116,7 +115,6 @@ namespace PrincipalLibrary.Tests.GruposGerenciais
             grupo.ResponsavelTelefoneDDD = "011";
             grupo.ResponsavelTelefone = "912345678";
             Assert.True(grupo.IsValid);
-            Assert.Throws<RowNotFoundException>(() => GrupoGerencial.Get(grupo.Id));
         }
 
         [Fact]

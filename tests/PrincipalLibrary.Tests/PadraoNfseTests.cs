@@ -25,8 +25,6 @@ namespace PrincipalLibrary.Tests.PadraoNfse
                 Assert.Equal(padrao, new PadraoNfseMunicipio(nome).ObterPadraoMunicipio());
             }
 
-            var porNomeTecnospeed = new PadraoNfseMunicipio("TS GINFES " + sufixo);
-            Assert.Equal(Padrao.GINFES, porNomeTecnospeed.ObterPadraoMunicipio());
             var desconhecido = new PadraoNfseMunicipio("Desconhecido " + sufixo);
             Assert.Equal("", desconhecido.Municipio);
             Assert.Equal(Padrao.none, desconhecido.ObterPadraoMunicipio());

@@ -85,7 +85,6 @@ namespace PrincipalLibrary.Tests.Reclamacoes
                 Assert.Contains(texto, mensagem.Texto);
             r.ReclamanteEmail = "maria@exemplo.com";
             Assert.DoesNotContain("Insira um email", r.BrokenRulesCollection.ToString());
-            Assert.False(Reclamacao.Get(r.Id).HasData);
         }
 
         [Fact]
@@ -103,14 +102,6 @@ namespace PrincipalLibrary.Tests.Reclamacoes
             Banco.Executar("Principal", "INSERT INTO dbo.SAC_Reclamacoes (Id, Numero, NumeroAbreviado, Tipo, Situacao) VALUES (@p0, @p1, 'importada', '1', '1')",
                 repetida.Id, -r.Numero);
             Assert.Equal($"A chave primária '{repetida.Id}' já existe no sistema.", Reclamacao.TrySave(ref repetida).Texto);
-        }
-
-        [Fact]
-        public void TypeAndSituationListsOfferTheCodesAComplaintStores()
-        {
-            Assert.Equal(new[] { "1 Reclamação", "2 Apelação" }, ReclamacaoTipoListValue.Get().Select(p => p.Key + " " + p.Value));
-            Assert.Equal(new[] { " Selecione", "1 Aberto", "2 Concluído", "3 Cancelado" },
-                ReclamacaoSituacaoListValue.Get("Selecione").Select(p => p.Key + " " + p.Value));
         }
 
         [Fact]

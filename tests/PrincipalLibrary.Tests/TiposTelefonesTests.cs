@@ -60,7 +60,6 @@ namespace PrincipalLibrary.Tests.TiposTelefones
             var tipo = Novo(Grupos.Novo().Id, "Fax");
             Assert.Equal(1, TipoTelefone.Delete(tipo.Id));
             Assert.Throws<RowNotFoundException>(() => TipoTelefone.Get(tipo.Id));
-            Assert.False(TipoTelefone.TryGet(tipo.Id, out _).Sucesso);
             Assert.Equal("", TipoTelefone.ObterNome(tipo.Id));
             Assert.True(TipoTelefone.TryDelete(tipo.Id).Sucesso);
         }

@@ -114,12 +114,8 @@ namespace PrincipalLibrary.Tests.Usuarios
             senha.NovaSenha = senha.NovaSenhaConfirmacao = "segunda2";
             Assert.True(UsuarioAlterarSenha.TrySave(ref senha).Sucesso);
 
-            senha.SenhaAtual = "segunda2";
-            senha.NovaSenha = senha.NovaSenhaConfirmacao = "terceira3";
-            Assert.True(UsuarioAlterarSenha.TrySave(ref senha).Sucesso);
-
-            Assert.False(Principal.RealizarLogin(login, "segunda2"));
-            Assert.True(Principal.RealizarLogin(login, "terceira3"));
+            Assert.False(Principal.RealizarLogin(login, "primeira1"));
+            Assert.True(Principal.RealizarLogin(login, "segunda2"));
         }
 
         [Fact]

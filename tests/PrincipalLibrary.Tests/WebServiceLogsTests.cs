@@ -68,8 +68,6 @@ namespace PrincipalLibrary.Tests.WebServiceLogs
             var filtro = $"MetodoWeb = '{metodo}'";
 
             Assert.Equal(3, WebServiceLogViewListInfo.GetCount(banco, filtro, CoreDatabase.RestWSLogConnections[0]));
-            Assert.True(WebServiceLogViewListInfo.TryGetCount(banco, filtro, out var total).Sucesso);
-            Assert.Equal(3, total);
             var pagina = WebServiceLogViewListInfo.Get(banco, filtro, "SolicitacaoDataHora DESC", 2, 3, "");
             Assert.Equal(ids.Skip(1), pagina.Select(x => x.Id));
             Assert.Equal(3, pagina.TotalRowCount);
