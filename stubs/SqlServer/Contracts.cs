@@ -55,9 +55,6 @@ public sealed class ErrorItem : ResultItem
     public string Message;
 }
 
-/// <summary>The RETURN value of a procedure called by RPC.</summary>
-public sealed class ReturnStatusItem : ResultItem { public int Value; }
-
 /// <summary>The OUTPUT parameters of an RPC call, with their values after the call, in call order.</summary>
 public sealed class OutputParametersItem : ResultItem { public List<Parameter> Parameters = new(); }
 

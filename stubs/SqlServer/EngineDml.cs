@@ -224,7 +224,7 @@ sealed partial class Session
             string list = string.Join(", ", ids);
             foreach (var (child, fk) in Referencing(t))
             {
-                string match = string.Join(" AND ", fk.Cols.Select((c, i) => $"c.{Q(c)} = p.{Q(fk.RefCols[i])}" + (Types.IsCi(child.Col(c)) ? " COLLATE CI" : "")));
+                string match = Match(fk, child, "c", "p");
                 string self = child == t ? $" AND c.rowid NOT IN ({list})" : "";
                 if (E.Rows($"SELECT 1 FROM {child.Sql} AS c WHERE EXISTS (SELECT 1 FROM {t.Sql} AS p WHERE p.rowid IN ({list}) AND {match}){self} LIMIT 1").Count > 0)
                     throw new SqlErr(547, $"DELETE refused by REFERENCE constraint \"{fk.Name}\".");
@@ -233,6 +233,10 @@ sealed partial class Session
         }
         Counted(ids.Count);
     }
+
+    /// <summary>The join of a foreign key: each column of child row c equal to the referenced column of parent row p.</summary>
+    static string Match(Fk fk, Table child, string c, string p) =>
+        string.Join(" AND ", fk.Cols.Select((col, i) => $"{c}.{Q(col)} = {p}.{Q(fk.RefCols[i])}" + (Types.IsCi(child.Col(col)) ? " COLLATE CI" : "")));
 
     IEnumerable<(Table child, Fk fk)> Referencing(Table t) =>
         from d in E.Dbs.Values
@@ -254,8 +258,7 @@ sealed partial class Session
         {
             var p = E.FindTable(fk.RefDb, fk.RefTable);
             string notNull = string.Join(" AND ", fk.Cols.Select(c => $"a.{Q(c)} IS NOT NULL"));
-            string match = string.Join(" AND ", fk.Cols.Select((c, i) => $"p.{Q(fk.RefCols[i])} = a.{Q(c)}" + (Types.IsCi(t.Col(c)) ? " COLLATE CI" : "")));
-            if (E.Rows($"SELECT 1 FROM {t.Sql} AS a WHERE {rows} AND {notNull} AND NOT EXISTS (SELECT 1 FROM {p.Sql} AS p WHERE {match}) LIMIT 1").Count > 0)
+            if (E.Rows($"SELECT 1 FROM {t.Sql} AS a WHERE {rows} AND {notNull} AND NOT EXISTS (SELECT 1 FROM {p.Sql} AS p WHERE {Match(fk, t, "a", "p")}) LIMIT 1").Count > 0)
                 throw new SqlErr(547, $"{verb} refused by FOREIGN KEY constraint \"{fk.Name}\".");
         }
     }

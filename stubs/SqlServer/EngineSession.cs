@@ -33,21 +33,24 @@ sealed partial class Session : ISqlSession
 
     public List<ResultItem> ExecuteBatch(string sql) => Run(() => Block(E.Parse(sql), new Frame { Db = Database }));
 
+    /// <summary>The database (this session's when not named) and the name of "Db.dbo.Name", "dbo.Name" or "Name".</summary>
+    (string db, string name) Qualified(string text)
+    {
+        var parts = text.Split('.').Select(p => p.Trim().Trim('[', ']')).ToArray();
+        return (parts.Length >= 3 && parts[^3].Length > 0 ? parts[^3] : Database, parts[^1]);
+    }
+
     public List<ResultItem> ExecuteRpc(string procedure, List<Parameter> parameters) => Run(() =>
     {
-        var parts = procedure.Split('.').Select(p => p.Trim().Trim('[', ']')).ToArray();
-        string name = parts[^1], db = parts.Length >= 3 && parts[^3].Length > 0 ? parts[^3] : Database;
+        var (db, name) = Qualified(procedure);
         if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
         {
-            var nf = Dynamic((string)parameters[0].Value, parameters.Count > 1 ? parameters[1].Value as string : null, parameters.Skip(2).ToList(), db);
-            _out.Add(new ReturnStatusItem());
-            Outputs(parameters.Skip(2), nf);
+            var args = parameters.Skip(2).ToList();
+            Outputs(args, Dynamic((string)parameters[0].Value, parameters.Count > 1 ? parameters[1].Value as string : null, args, db));
             return;
         }
         var proc = E.Database(db).Procs.TryGetValue(name, out var p) ? p : throw new SqlErr(2812, $"No procedure '{procedure}'.");
-        var pf = Call(proc, parameters);
-        _out.Add(new ReturnStatusItem());
-        Outputs(parameters, pf);
+        Outputs(parameters, Call(proc, parameters));
     });
 
     void Outputs(IEnumerable<Parameter> ps, Frame f)
@@ -64,9 +67,8 @@ sealed partial class Session : ISqlSession
 
     public List<ResultItem> BulkInsert(string table, List<ColumnInfo> columns, List<object[]> rows) => Run(() =>
     {
-        var parts = table.Split('.').Select(p => p.Trim().Trim('[', ']')).ToArray();
-        var t = E.FindTable(parts.Length >= 3 && parts[^3].Length > 0 ? parts[^3] : Database, parts[^1])
-                ?? throw new SqlErr(208, $"No table '{table}'.");
+        var (db, name) = Qualified(table);
+        var t = E.FindTable(db, name) ?? throw new SqlErr(208, $"No table '{table}'.");
         var cols = columns.Select(c => t.Col(c.Name.Trim('[', ']'))?.Name ?? throw new SqlErr(207, $"No column '{c.Name}'.")).ToList();
         var vals = rows.Select(r => cols.Select((c, i) => Types.Conv(r[i], null, t.Col(c))).ToArray()).ToList();
         _out.Add(new RowCountItem { Count = InsertRows(t, cols, vals, new Frame { Db = t.Db }) });

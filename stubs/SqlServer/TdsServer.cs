@@ -308,13 +308,12 @@ sealed class TdsConnection
     }
 
     // Writes the items of a batch (each statement ends with DONE) or of one RPC (DONEINPROC, then
-    // RETURNSTATUS, RETURNVALUEs and DONEPROC).
+    // RETURNSTATUS 0, as no procedure returns a value, RETURNVALUEs and DONEPROC).
     void Results(TdsWriter w, List<ResultItem> items, bool rpc, List<Parameter> call = null, bool moreRpc = false)
     {
         byte done = rpc ? DoneInProc : Done;
         int lastDone = -1, lastStatus = 0;
         bool error = false;
-        int? status = null;
         var outputs = new List<Parameter>();
         foreach (var item in items)
         {
@@ -342,7 +341,6 @@ sealed class TdsConnection
                     (lastDone, lastStatus) = (w.Length, More | Error);
                     DoneToken(w, done, More | Error, 0, 0);
                     break;
-                case ReturnStatusItem s: status = s.Value; break;
                 case OutputParametersItem o: outputs.AddRange(o.Parameters); break;
             }
         }
@@ -353,7 +351,7 @@ sealed class TdsConnection
             return;
         }
         w.Byte(0x79);
-        w.Int(status ?? 0);
+        w.Int(0);
         foreach (var p in outputs) ReturnValue(w, p, call);
         DoneToken(w, DoneProc, (error ? Error : 0) | (moreRpc ? More : 0), 0xE0, 0);
     }
