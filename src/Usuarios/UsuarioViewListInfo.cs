@@ -131,8 +131,8 @@ namespace PrincipalLibrary.Usuarios
 					commandText = string.Format("SELECT TOP {3} * "
 						+ "FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * "
 						+ "FROM dbo.Principal_Usuarios_View WITH (NOLOCK) {1}) as Result "
-						+ "WHERE Row >= {2} AND Row <= {3}"
-						, sortString, filterString, criteria.RowStart, criteria.RowEnd);
+						+ "WHERE Row >= {2} AND Row <= {3} ORDER BY Row"
+						, sortString == string.Empty ? " ORDER BY (SELECT NULL)" : sortString, filterString, criteria.RowStart, criteria.RowEnd);
 				}
 			}
 			else

@@ -214,6 +214,8 @@ sealed class Tr
             case ColumnReferenceExpression c when c.ColumnType == ColumnType.Regular && c.MultiPartIdentifier != null:
                 return Column(c.MultiPartIdentifier, s, out t);
             case ParenthesisExpression p: return "(" + Expr(p.Expression, s, out t) + ")";
+            case ScalarSubquery { QueryExpression: QuerySpecification { FromClause: null, SelectElements: [SelectScalarExpression { Expression: NullLiteral }] } }:
+                return "(SELECT NULL)";
             case BinaryExpression b: return Binary(b, s, out t);
             case FunctionCall f: return Function(f, s, out t);
             case CastCall cc:

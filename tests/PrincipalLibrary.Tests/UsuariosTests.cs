@@ -96,6 +96,7 @@ namespace PrincipalLibrary.Tests.Usuarios
             var pagina = UsuarioViewListInfo.Get(filtro, "Nome DESC", 2, 3);
             Assert.Equal(new[] { ids[1], ids[0] }, pagina.Select(u => u.Id));
             Assert.Equal(3, pagina.TotalRowCount);
+            Assert.Equal(2, UsuarioViewListInfo.Get(filtro, "", 2, 3).Count);
             Assert.Equal(ids[2], UsuarioViewListInfo.GetId(filtro + " AND Nome LIKE '% 3'"));
 
             UsuarioViewListInfo porId;
