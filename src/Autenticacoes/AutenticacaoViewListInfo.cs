@@ -147,8 +147,8 @@ namespace PrincipalLibrary.Autenticacoes
         }
         else
         {
-          cmdText = String.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_Autenticacoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}",
-            orderBy, whereClause, criteria.RowStart, criteria.RowEnd);
+          cmdText = String.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_Autenticacoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
+            orderBy == string.Empty ? " ORDER BY (SELECT NULL)" : orderBy, whereClause, criteria.RowStart, criteria.RowEnd);
         }
       }
       else

@@ -263,8 +263,8 @@ namespace PrincipalLibrary.AutenticacoesTokens
                         "        AS Row,* " +
                         "      FROM dbo.Principal_AutenticacoesTokens_View WITH (NOLOCK) " +
                         "      {1}) as Result " +
-                        "WHERE Row >= {2} AND Row <= {3}",
-                        strOrderBy,
+                        "WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
+                        strOrderBy == string.Empty ? " ORDER BY (SELECT NULL)" : strOrderBy,
                         strWhereClause,
                         criteria.RowStart,
                         criteria.RowEnd);
@@ -294,8 +294,7 @@ namespace PrincipalLibrary.AutenticacoesTokens
 
             _totalRowCount = Count;
             if (criteria.RowStart > 0 &&
-                criteria.RowEnd > 0 &&
-                criteria.RowStart != criteria.RowEnd)
+                criteria.RowEnd > 0)
             {
                 if ((criteria.RowEnd - criteria.RowStart + 1) == Count)
                 {

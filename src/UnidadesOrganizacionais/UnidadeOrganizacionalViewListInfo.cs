@@ -816,7 +816,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
                 }
                 else
                 {
-                    sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_UnidadesOrganizacionais_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", sortString, filterString, criteria.RowStart, criteria.RowEnd);
+                    sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_UnidadesOrganizacionais_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sortString == string.Empty ? " ORDER BY (SELECT NULL)" : sortString, filterString, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
@@ -845,7 +845,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
 
             _totalRowCount = this.Count;
 
-            if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
+            if (criteria.RowStart > 0 && criteria.RowEnd > 0)
             {
                 // Quando for paginado eh verificado se o numero de itens retornado eh igual ao numero de itens por pagina
                 // se for, obtem o total de itens salvos na banco e repassa para a propriedade TotalRowCount

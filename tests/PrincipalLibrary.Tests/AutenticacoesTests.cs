@@ -115,6 +115,7 @@ namespace PrincipalLibrary.Tests.Autenticacoes
             var pagina = AutenticacaoViewListInfo.Get(filtro, "Login", 2, 2);
             Assert.Single(pagina);
             Assert.Equal(2, pagina.TotalRowCount);
+            Assert.Single(AutenticacaoViewListInfo.Get(filtro, "", 2, 2));
             Assert.Equal(doUsuario.Id, AutenticacaoViewListInfo.GetId(filtro + " AND UsuarioId IS NOT NULL"));
 
             AutenticacaoViewListInfo lista;

@@ -74,6 +74,7 @@ namespace PrincipalLibrary.Tests.AutenticacoesTokens
             var pagina = AutenticacaoTokenViewListInfo.Get(filtro, "ExpiracaoDataHora DESC", 2, 3);
             Assert.Equal(new[] { tokens[1].Id, tokens[0].Id }, pagina.Select(t => t.Id));
             Assert.Equal(3, pagina.TotalRowCount);
+            Assert.Equal(2, AutenticacaoTokenViewListInfo.Get(filtro, "", 2, 3).Count);
             Assert.Equal(tokens[2].Id, AutenticacaoTokenViewListInfo.GetId(filtro + " AND Token = '" + tokens[2].Token + "'"));
             Assert.Equal(tokens[1].Token, AutenticacaoTokenViewListInfo.GetById(tokens[1].Id).Single().Token);
 

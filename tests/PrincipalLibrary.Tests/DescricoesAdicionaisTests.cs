@@ -79,6 +79,7 @@ namespace PrincipalLibrary.Tests.DescricoesAdicionais
             var pagina = DescricoesAdicionaisViewListInfo.Get(filtro, "Ordem DESC", 2, 3);
             Assert.Equal(new[] { segunda.ID, primeira.ID }, pagina.Select(d => d.ID));
             Assert.Equal(3, pagina.TotalRowCount);
+            Assert.Equal(2, DescricoesAdicionaisViewListInfo.Get(filtro, "", 2, 3).Count);
             Assert.Equal(3, DescricoesAdicionaisViewListInfo.GetCount(filtro));
             Assert.Equal(terceira.ID, DescricoesAdicionaisViewListInfo.GetID(string.Format("Principal_UnidadesOrganizacionaisId = '{0}' AND Ordem = 3", unidade)));
             Assert.Equal("Segunda", DescricoesAdicionaisViewListInfo.GetByID(segunda.ID).Single().Condicao);

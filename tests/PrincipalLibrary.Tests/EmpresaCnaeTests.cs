@@ -108,6 +108,7 @@ namespace PrincipalLibrary.Tests.EmpresaCnae
             var pagina = EmpresaCnaeViewListInfo.Get(filtro, "CodigoCnae DESC", 2, 3);
             Assert.Equal(new[] { b.Id, a.Id }, pagina.Select(x => x.Id));
             Assert.Equal(3, pagina.TotalRowCount);
+            Assert.Equal(2, EmpresaCnaeViewListInfo.Get(filtro, "", 2, 3).Count);
             Assert.Equal(3, EmpresaCnaeViewListInfo.GetCount(filtro));
 
             Assert.Equal(c.Id, EmpresaCnaeViewListInfo.GetByCodigoCnae(3333333, unidade).Single().Id);

@@ -232,6 +232,7 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
                 Assert.Equal(2, UnidadeOrganizacionalViewListInfo.GetSomenteAtivas().Count(u => u.GrupoGerencialId == grupo));
                 Assert.Equal(2, UnidadeOrganizacionalViewListInfo.GetByGrupoGerencial(grupo).Count);
                 Assert.Equal(b.Id, UnidadeOrganizacionalViewListInfo.GetByNome(grupo, nome + " B").Single().Id);
+                Assert.Single(UnidadeOrganizacionalViewListInfo.GetByNome(grupo, nome, 2, 3));
                 Assert.Equal(c.Id, UnidadeOrganizacionalViewListInfo.GetId(string.Format("CpfCnpj = '{0}'", c.CpfCnpj)));
                 var porId = UnidadeOrganizacionalViewListInfo.GetById(c.Id, false).Single();
                 Assert.False(porId.Ativo);

@@ -232,8 +232,8 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.DescricoesAdicionais
                     sql = string.Format(
                         "SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * " +
                         "FROM dbo.Fiscal_NfseDescricoesAdicionais_View WITH (NOLOCK) {1}) as Result " +
-                        "WHERE Row >= {2} AND Row <= {3}"
-                        , orderBy
+                        "WHERE Row >= {2} AND Row <= {3} ORDER BY Row"
+                        , orderBy == string.Empty ? " ORDER BY (SELECT NULL)" : orderBy
                         , filter
                         , criteria.RowStart
                         , criteria.RowEnd);
@@ -260,7 +260,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.DescricoesAdicionais
             _totalRowCount = this.Count;
 
             // caso seja passado row start e rowend
-            if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
+            if (criteria.RowStart > 0 && criteria.RowEnd > 0)
             {
                 // caso a quantidade da lista corresponda a diferença do final e inicial esgotou as paginações total
                 int pagesTotal = (criteria.RowEnd - criteria.RowStart) + 1;

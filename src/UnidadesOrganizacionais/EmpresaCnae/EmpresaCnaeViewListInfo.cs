@@ -118,7 +118,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 				}
 				else
 				{
-					sql = string.Format( "SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_EmpresaCnae_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderSql, whereSql, criteria.RowStart, criteria.RowEnd );
+					sql = string.Format( "SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_EmpresaCnae_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderSql == string.Empty ? " ORDER BY (SELECT NULL)" : orderSql, whereSql, criteria.RowStart, criteria.RowEnd );
 				}
 			}
 			else
@@ -140,7 +140,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 			
 			_totalRowCount = this.Count;
-			if( criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd )
+			if( criteria.RowStart > 0 && criteria.RowEnd > 0 )
 			{
 				if( criteria.RowEnd - criteria.RowStart + 1 == this.Count )
 				{

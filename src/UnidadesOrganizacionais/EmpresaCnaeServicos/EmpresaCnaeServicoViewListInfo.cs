@@ -129,7 +129,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
                 }
                 else
                 {
-                    sqlCommandText = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_EmpresaCnaeServicos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", sqlOrderBy, sqlWhere, criteria.RowStart, criteria.RowEnd);
+                    sqlCommandText = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_EmpresaCnaeServicos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sqlOrderBy == string.Empty ? " ORDER BY (SELECT NULL)" : sqlOrderBy, sqlWhere, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
@@ -152,7 +152,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
             }
 
             _totalRowCount = base.Count;
-            if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
+            if (criteria.RowStart > 0 && criteria.RowEnd > 0)
             {
                 if (criteria.RowEnd - criteria.RowStart + 1 == Count)
                 {
