@@ -942,14 +942,16 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
 
                 try
                 {
-                    // The field always holds ciphertext, both after the setter and after
-                    // FetchObject loads the "Senha" column unchanged. So the getter decrypts on
-                    // every read with the same key and AES level that the setter used.
+                    // The setter keeps ciphertext, and FetchObject loads the "Senha" column
+                    // unchanged. So the getter decrypts on every read with the same key and AES
+                    // level that the setter used.
                     nonencripted = AES.Decrypt(_senha, _senhaCriptografia, AES.AESCryptographyLevel.AES128Bits);
                 }
                 catch (CryptographicException) 
                 {
-                    nonencripted = _senhaCriptografia;
+                    // A stored value that does not decrypt (plain text, or another key) is
+                    // returned as it is stored.
+                    nonencripted = _senha;
                 }
                 
                 return nonencripted;

@@ -1007,7 +1007,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
             //
             if (!string.IsNullOrEmpty(_observacoes))
             {
-                selectClause.Append(string.Format("Observacoes LIKE '{0}' AND ", FilterParser.Parse(_observacoes)));
+                selectClause.Append(string.Format("Observacoes LIKE '%{0}%' AND ", FilterParser.Parse(_observacoes)));
             }
 
             //
@@ -1192,7 +1192,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
                 selectClause.Append(string.Format("Senha LIKE '%{0}%' OR ", filter));
                 selectClause.Append(string.Format("ServidorSMTP LIKE '%{0}%' OR ", filter));
                 selectClause.Append(string.Format("PortaSMTP LIKE '%{0}%' OR ", filter));
-                selectClause.Append(string.Format("Observacoes LIKE '{0}' OR ", filter));
+                selectClause.Append(string.Format("Observacoes LIKE '%{0}%' OR ", filter));
                 selectClause.Append(string.Format("GrupoGerencialNome LIKE '%{0}%' OR ", filter));
                 selectClause.Append(string.Format("NomeIdentificacaoRapida LIKE '%{0}%' OR ", filter));
                 selectClause.Append(string.Format("ContatoNome LIKE '%{0}%' OR ", filter));

@@ -616,7 +616,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
 
         public static UnidadeOrganizacionalViewListInfo GetByNomeExato(Guid grupoGerencialId, string nome)
         {
-            return UnidadeOrganizacionalViewListInfo.Get(string.Format("GrupoGerencialId = '{0}' and Ativo = 1 and (NomeRazaoSocial like '%{1}%' OR NomeIdentificacaoRapida like '%{1}%' OR NomeFantasia like '%{1}%')", grupoGerencialId, EscaparTexto(nome)));
+            return UnidadeOrganizacionalViewListInfo.Get(string.Format("GrupoGerencialId = '{0}' and Ativo = 1 and (NomeRazaoSocial = '{1}' OR NomeIdentificacaoRapida = '{1}' OR NomeFantasia = '{1}')", grupoGerencialId, EscaparTexto(nome)));
         }
 
         public SortedBindingList<UnidadeOrganizacionalViewChildInfo> GetSortedList()

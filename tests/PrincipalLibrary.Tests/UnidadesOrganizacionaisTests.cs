@@ -76,6 +76,8 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
             lida = lida.Save();
             Assert.NotEqual(versao, lida.RegistroVersao);
             Assert.Equal("Outra", UnidadeOrganizacional.Get(unidade.Id).NomeFantasia);
+            Banco.Executar("Principal", "UPDATE dbo.Principal_UnidadesOrganizacionais SET Senha = @p0 WHERE Id = @p1", "senha-antiga", unidade.Id);
+            Assert.Equal("senha-antiga", UnidadeOrganizacional.Get(unidade.Id).Senha);
 
             Assert.Equal(1, UnidadeOrganizacional.Delete(unidade.Id));
             Assert.False(UnidadeOrganizacional.TryGet(unidade.Id, out lida).Sucesso);
@@ -211,6 +213,7 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
             var b = Unidades.Salva(grupo, nome + " B");
             var c = Unidades.Nova(grupo, nome + " C");
             c.Ativo = false;
+            c.Observacoes = "Cliente desde 2001";
             c = c.Save();
             try
             {
@@ -228,11 +231,17 @@ namespace PrincipalLibrary.Tests.UnidadesOrganizacionais
                 pagina = UnidadeOrganizacionalViewListInfo.Get(filtro, "NomeRazaoSocial DESC", 2, 3);
                 Assert.Equal(new[] { b.Id, a.Id }, pagina.Select(u => u.Id));
                 Assert.Equal(3, UnidadeOrganizacionalViewListInfo.GetCount(filtro));
+                var porNotas = UnidadeOrganizacionalPesquisa.New();
+                porNotas.GrupoGerencialId = grupo;
+                porNotas.Observacoes = "desde";
+                Assert.Equal(c.Id, UnidadeOrganizacionalViewListInfo.GetId(porNotas.GetFilter()));
 
                 Assert.Equal(2, UnidadeOrganizacionalViewListInfo.GetSomenteAtivas().Count(u => u.GrupoGerencialId == grupo));
                 Assert.Equal(2, UnidadeOrganizacionalViewListInfo.GetByGrupoGerencial(grupo).Count);
                 Assert.Equal(b.Id, UnidadeOrganizacionalViewListInfo.GetByNome(grupo, nome + " B").Single().Id);
                 Assert.Single(UnidadeOrganizacionalViewListInfo.GetByNome(grupo, nome, 2, 3));
+                Assert.Equal(b.Id, UnidadeOrganizacionalViewListInfo.GetByNomeExato(grupo, nome + " B").Single().Id);
+                Assert.Empty(UnidadeOrganizacionalViewListInfo.GetByNomeExato(grupo, nome));
                 Assert.Equal(c.Id, UnidadeOrganizacionalViewListInfo.GetId(string.Format("CpfCnpj = '{0}'", c.CpfCnpj)));
                 var porId = UnidadeOrganizacionalViewListInfo.GetById(c.Id, false).Single();
                 Assert.False(porId.Ativo);
