@@ -121,6 +121,8 @@ namespace PrincipalLibrary.Tests.EmpresaCnaeServicos
             var nfse = EmpresaCnaeServicoListValueNfse.Get("", unidade, 6201501, "99", "Atual", 0.05m);
             Assert.Equal(new[] { "", "01", "99" }, nfse.Select(i => i.Key));
             Assert.Equal(string.Format("Atual (99) ({0:0.00}%)", 5m), nfse[2].Value);
+            Assert.Contains(consultoria.Id, EmpresaCnaeServicoListValue.Get().Select(i => i.Key));
+            Assert.Contains("01", EmpresaCnaeServicoListValueNfse.Get().Select(i => i.Key));
         }
 
         [Fact]

@@ -90,6 +90,8 @@ namespace PrincipalLibrary.Tests.EmpresaCnae
             Assert.Equal(new[] { 0, 6201501, 7490104 }, nfse.Select(i => i.Key));
             Assert.Equal("Atual (7490104)", nfse[2].Value);
             Assert.Equal(3, EmpresaCnaeListValueNfse.Get("", unidade, 6311900, "Dados").Count);
+            Assert.Contains(software.Id, EmpresaCnaeListValue.Get().Select(i => i.Key));
+            Assert.Contains(6201501, EmpresaCnaeListValueNfse.Get().Select(i => i.Key));
         }
 
         [Fact]

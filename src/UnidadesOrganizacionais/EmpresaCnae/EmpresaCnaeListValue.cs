@@ -43,6 +43,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			public string InitialValue = string.Empty;
 			public Guid UnidadeOrganizacionalId = Guid.Empty;
 			public Guid EmpresaCnaeId = Guid.Empty;
+			public bool TodasAsUnidades;
 			
 			public FilterCriteria( string initialValue, Guid unidadeOrganizacionalId )
 			{
@@ -66,7 +67,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 
 			public FilterCriteria()
-			{ }
+			{ TodasAsUnidades = true; }
 		}
 
 		private void DataPortal_Fetch( FilterCriteria criteria )
@@ -99,7 +100,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 
 						while( dr.Read() )
 						{
-							if( dr.GetGuid( "UnidadeOrganizacionalId" ) == criteria.UnidadeOrganizacionalId )
+							if( criteria.TodasAsUnidades || dr.GetGuid( "UnidadeOrganizacionalId" ) == criteria.UnidadeOrganizacionalId )
 							{
 								if( dr.GetBoolean("Ativo") || dr.GetGuid("Id") == criteria.EmpresaCnaeId)
 								{

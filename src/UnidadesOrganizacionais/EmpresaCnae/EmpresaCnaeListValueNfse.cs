@@ -32,6 +32,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
             public int CodCnae;
 			public string InitialValue = string.Empty;
 			public Guid UnidadeOrganizacionalId = Guid.Empty;
+			public bool TodasAsUnidades;
             public string CodCnaeDescricao = string.Empty;
 			
 			public FilterCriteria( string initialValue, Guid unidadeOrganizacionalId, int codCnae, string codCnaeDescricao )
@@ -44,7 +45,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 			}
 
 			public FilterCriteria()
-			{ }
+			{ TodasAsUnidades = true; }
 		}
 
 		private void DataPortal_Fetch( FilterCriteria criteria )
@@ -77,7 +78,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 
 						while( dr.Read() )
 						{
-                            if (dr.GetGuid("UnidadeOrganizacionalId") == criteria.UnidadeOrganizacionalId)
+                            if (criteria.TodasAsUnidades || dr.GetGuid("UnidadeOrganizacionalId") == criteria.UnidadeOrganizacionalId)
                             {
                                 if (dr.GetBoolean("Ativo") || dr.GetInt32("CodigoCnae") == criteria.CodCnae)
                                 {

@@ -21,10 +21,11 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
 
             public Guid cnaeId = Guid.Empty;
             public Guid CnaeServicoId = Guid.Empty;
+            public bool TodosOsCnaes;
 
             public FilterCriteria()
             { 
-            
+                TodosOsCnaes = true;
             }
 
             public FilterCriteria(string initialValue, Guid cnaeId)
@@ -98,9 +99,9 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
                         while (dr.Read())
                         {
                             // The procedure takes no parameters, so filtering by CnaeId happens
-                            // here over every row returned. With the parameterless Get, cnaeId is
-                            // Guid.Empty, so only rows whose CnaeId is empty pass.
-                            if (dr.GetGuid("CnaeId") == criteria.cnaeId )
+                            // here over every row returned. The parameterless Get keeps the rows
+                            // of every CnaeId.
+                            if (criteria.TodosOsCnaes || dr.GetGuid("CnaeId") == criteria.cnaeId )
                             {
                                 // Inactive services are skipped unless they are the currently
                                 // selected CnaeServicoId, so an existing record still shows its

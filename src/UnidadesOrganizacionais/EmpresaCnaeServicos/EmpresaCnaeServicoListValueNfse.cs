@@ -72,7 +72,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
                        
                         while (dr.Read())
                         {
-                            if (dr.GetGuid("CnaeId") == criteria.CnaeId)
+                            if (criteria.TodosOsCnaes || dr.GetGuid("CnaeId") == criteria.CnaeId)
                             {
                                 if (dr.GetBoolean("Ativo") || dr.GetString("Codigo").Equals(criteria.CnaeServico))
                                     Add(new NameValuePair(dr.GetString("Codigo"), String.Format("{0} ({1}) ({2}%)", dr.GetString("Descricao"), dr.GetString("Codigo"), dr.GetDecimal("Aliquota").ToString())));
@@ -108,6 +108,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
             public string CnaeServico = string.Empty;
             public string CnaeServicoDescricao = string.Empty;
             public decimal Aliquota = 0;
+            public bool TodosOsCnaes;
 
             public FilterCriteria(string initialValue, Guid unidadeOrganizacionalId, int codCnae, string cnaeServico, string cnaeServicoDescricao, decimal aliquota)
             {
@@ -125,15 +126,17 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
                 }
 
                 PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae.EmpresaCnae empresaCnae;
-                if (PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae.EmpresaCnae.TryGetByCodigoEUnidadeOrganizacional(unidadeOrganizacionalId, codCnae, out empresaCnae).Sucesso
-                    && empresaCnae != null)
+                OtimizaCoreSF.Mensagem mensagem = PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae.EmpresaCnae.TryGetByCodigoEUnidadeOrganizacional(unidadeOrganizacionalId, codCnae, out empresaCnae);
+                if (!mensagem.Sucesso)
+                    throw mensagem.Exception;
+                if (empresaCnae != null)
                 {
                     CnaeId = empresaCnae.Id;
                 }
             }
 
             public FilterCriteria()
-            { }
+            { TodosOsCnaes = true; }
         }
 
         #endregion
