@@ -877,6 +877,7 @@ namespace PrincipalLibrary.Autenticacoes
         // recupera o nome da empresa
         private void ObterDadosEmpresa()
         {
+            _empresaNomeRazaoSocial = string.Empty;
             Contato contato;
             if (!Contato.TryGet(_empresaId, out contato).Sucesso)
                 return;
@@ -887,6 +888,7 @@ namespace PrincipalLibrary.Autenticacoes
         // Resgata os dados do usuario
         private void ObterDadosUsuario()
         {
+            _usuarioCpf = string.Empty;
             Usuario usuario;
             if (!Usuario.TryGet(_usuarioId, out usuario).Sucesso)
                 return;
