@@ -129,7 +129,10 @@ namespace PrincipalLibrary.Historicos
 				{
 					bool algumaConexaoComSucesso = false;
 					if (criteria.ServidorBancoDados.Equals("TODOS") && criteria.RowEnd > 0)
+					{
+						criteria.RowStart = (criteria.RowStart - 1) / CoreDatabase.HistoricoConnections.Length + 1;
 						criteria.RowEnd = criteria.RowEnd / CoreDatabase.HistoricoConnections.Length;
+					}
 
 					for (int i = 0; i < CoreDatabase.HistoricoConnections.Length; i++)
 					{
@@ -145,8 +148,8 @@ namespace PrincipalLibrary.Historicos
 								}
 								catch (System.Exception ex)
 								{
-									// Se não houve conexão com nenhum dos bancos de histórico é jogada a exception
-									if (i == CoreDatabase.HistoricoConnections.Length - 1 && !algumaConexaoComSucesso)
+									// Se não houve conexão com o servidor pedido ou com nenhum dos bancos de histórico é jogada a exception
+									if ((!criteria.ServidorBancoDados.Equals("TODOS") || i == CoreDatabase.HistoricoConnections.Length - 1) && !algumaConexaoComSucesso)
 										throw new DatabaseConnectionException(cn.SqlConnection, ex);
 									else
 										continue;
@@ -183,8 +186,8 @@ namespace PrincipalLibrary.Historicos
 				}
 				else
 				{
-					queryText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Historico_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}",
-						orderById,
+					queryText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Historico_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
+						orderById == string.Empty ? " ORDER BY (SELECT NULL)" : orderById,
 						sqlCommandText,
 						criteria.RowStart,
 						criteria.RowEnd);
@@ -210,7 +213,7 @@ namespace PrincipalLibrary.Historicos
 
 			_totalRowCount = this.Count;
 
-			if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
+			if (criteria.RowStart > 0 && criteria.RowEnd > 0)
 			{
 				if (criteria.RowEnd - criteria.RowStart + 1 == this.Count)
 				{

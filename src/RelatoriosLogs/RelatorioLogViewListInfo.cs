@@ -132,7 +132,7 @@ namespace PrincipalLibrary.RelatoriosLogs
 				// se não for a primeira página então efetua a paginação através da clausula Row
 				else
 				{
-					sqlCommand = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_RelatorioLog_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", sortOrder, whereClause, criteria.RowStart, criteria.RowEnd);
+					sqlCommand = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_RelatorioLog_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sortOrder == string.Empty ? " ORDER BY (SELECT NULL)" : sortOrder, whereClause, criteria.RowStart, criteria.RowEnd);
 				}
 			}
 			// se não for paginação então efetua a consulta normal
@@ -161,7 +161,7 @@ namespace PrincipalLibrary.RelatoriosLogs
 			_totalRowCount = this.Count;
 	
 			// se foi necessário o uso do top para a paginação no servidor então efetua uma nova consulta para contar a quantidade total de linhas do resultado
-			if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
+			if (criteria.RowStart > 0 && criteria.RowEnd > 0)
 			{
 				if (((criteria.RowEnd - criteria.RowStart) + 1) == this.Count)
 				{

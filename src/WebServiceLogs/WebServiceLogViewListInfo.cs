@@ -25,7 +25,8 @@ namespace PrincipalLibrary.WebServiceLogs
     public bool AtingiuLimiteRowEnd;
     public int CriteriaRowEnd;
 
-    private static List<string> _conexoesComFalha = new List<string>();
+    [ThreadStatic]
+    private static List<string> _conexoesComFalha;
 
     public static WebServiceLogViewListInfo Get(string bancoNome, string servidorBancoDados)
     {
@@ -97,7 +98,7 @@ namespace PrincipalLibrary.WebServiceLogs
         }
 
         _totalRowCount = this.Count;
-        if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
+        if (criteria.RowStart > 0 && criteria.RowEnd > 0)
         {
           if ((criteria.RowEnd - criteria.RowStart + 1) == this.Count)
           {
@@ -121,6 +122,7 @@ namespace PrincipalLibrary.WebServiceLogs
 
         if (criteria.ServidorBancoDados.Equals("TODOS") && criteria.RowEnd > 0)
         {
+          criteria.RowStart = ((criteria.RowStart - 1) / CoreDatabase.RestWSLogConnections.Length) + 1;
           criteria.RowEnd = (criteria.RowEnd / CoreDatabase.RestWSLogConnections.Length);
         }
         for (int i = 0; i < CoreDatabase.RestWSLogConnections.Length; i++)
@@ -146,12 +148,14 @@ namespace PrincipalLibrary.WebServiceLogs
                 {
                   if (i == CoreDatabase.RestWSLogConnections.Length - 1 && conexaoEstabelecida == false)
                     throw new Csla.DatabaseConnectionException(cn.SqlConnection, ex);
+                  _conexoesComFalha.Add(connectionString.Split(new char[] { '=', ';' })[1]);
+                  continue;
                 }
               }
 
               ExecuteFetch(cn, criteria);
 
-              if (criteria.RowStart > 0 && rowEndBase > 0 && criteria.RowStart != rowEndBase)
+              if (criteria.RowStart > 0 && rowEndBase > 0)
               {
                 if ((((rowEndBase - criteria.RowStart + 1) == this.Count) || ((rowEndBase - criteria.RowStart + 1) == (this.Count + criteria.RowEnd))))
                 {
@@ -212,7 +216,7 @@ namespace PrincipalLibrary.WebServiceLogs
         }
         else
         {
-          command = string.Format("SELECT TOP {3} Id, ServidorNome, ServidorAplicacaoNome, ServidorAplicacaoVersao, ClienteId, ClienteIp, AutenticacaoId, AutenticacaoLogin, ClienteAplicacaoVersao,ClienteAplicacaoNome, ClienteEstacaoNome, ClienteVersaoSO, SolicitacaoDataHora, RespostaDataHora, TempoProcessamento, RetornoCodigo, ErroCodigo, ConteudoSolicitacaoTamanho, ConteudoRespostaTamanho, VerboHTTP, MetodoWeb, Login, CPF_CNPJ, Nome_RazaoSocial, Cpf, Nome, UF, Provedor, ProvedorMetodoWeb, ProvedorConteudoSolicitacaoTamanho, ProvedorConteudoRespostaTamanho, TempoProcessamentoRemoto, ProvedorVerboHTTP, ExisteErroStackTrace FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM {4}.dbo.RestWebServiceLog_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", order, where, criteria.RowStart, criteria.RowEnd,criteria.BancoNome);
+          command = string.Format("SELECT TOP {3} Id, ServidorNome, ServidorAplicacaoNome, ServidorAplicacaoVersao, ClienteId, ClienteIp, AutenticacaoId, AutenticacaoLogin, ClienteAplicacaoVersao,ClienteAplicacaoNome, ClienteEstacaoNome, ClienteVersaoSO, SolicitacaoDataHora, RespostaDataHora, TempoProcessamento, RetornoCodigo, ErroCodigo, ConteudoSolicitacaoTamanho, ConteudoRespostaTamanho, VerboHTTP, MetodoWeb, Login, CPF_CNPJ, Nome_RazaoSocial, Cpf, Nome, UF, Provedor, ProvedorMetodoWeb, ProvedorConteudoSolicitacaoTamanho, ProvedorConteudoRespostaTamanho, TempoProcessamentoRemoto, ProvedorVerboHTTP, ExisteErroStackTrace FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM {4}.dbo.RestWebServiceLog_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", order == string.Empty ? " ORDER BY (SELECT NULL)" : order, where, criteria.RowStart, criteria.RowEnd,criteria.BancoNome);
         }
       }
       else
@@ -369,6 +373,7 @@ namespace PrincipalLibrary.WebServiceLogs
       count = 0;
       try
       {
+        _conexoesComFalha = new List<string>();
         count = GetCount(bancoNome, filter, CoreDatabase.RestWSLogConnections[0]);
 
         if (_conexoesComFalha.Count > 0)

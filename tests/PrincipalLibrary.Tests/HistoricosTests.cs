@@ -113,6 +113,8 @@ namespace PrincipalLibrary.Tests.Historicos
             var pagina = HistoricoViewListInfo.Get(pesquisa, "PropriedadeNome", 2, 3);
             Assert.Equal(2, pagina.Count);
             Assert.Equal(5, pagina.TotalRowCount);
+            Assert.Equal(2, HistoricoViewListInfo.Get(pesquisa, "", 2, 3).Count);
+            Banco.ComSegundoServidor("Historico", () => Assert.Equal(2, HistoricoViewListInfo.Get(pesquisa.GetFilter(), "PropriedadeNome", 3, 4, "TODOS").Count));
 
             pesquisa.Operacao = "Update";
             var id = HistoricoViewListInfo.GetId(pesquisa);

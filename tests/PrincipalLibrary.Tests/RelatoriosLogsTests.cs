@@ -99,6 +99,7 @@ namespace PrincipalLibrary.Tests.RelatoriosLogs
             var pagina = RelatorioLogViewListInfo.Get(filtro, "Solicitacao DESC", 2, 3);
             Assert.Equal(manha.Id, pagina.Single().Id);
             Assert.Equal(2, pagina.TotalRowCount);
+            Assert.Single(RelatorioLogViewListInfo.Get(filtro, "", 2, 3));
 
             filtro = Pesquisa("12:00:00", null).GetFilter();
             Assert.Equal(tarde.Id, RelatorioLogViewListInfo.GetId(filtro));

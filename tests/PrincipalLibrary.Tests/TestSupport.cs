@@ -23,6 +23,15 @@ namespace PrincipalLibrary.Tests
                 return cm.ExecuteScalar();
             }
         }
+
+        /// <summary>Runs a block with a second server of the database in the .config (the same one again), as "all servers" mode reads it.</summary>
+        public static void ComSegundoServidor(string database, Action acao)
+        {
+            var conexoes = ConfigurationManager.ConnectionStrings;
+            conexoes.Add(new ConnectionStringSettings(database + "2", conexoes[database].ConnectionString));
+            try { acao(); }
+            finally { conexoes.Remove(database + "2"); }
+        }
     }
 
     /// <summary>Valid Brazilian documents and a logged-in user, made through the library itself.</summary>

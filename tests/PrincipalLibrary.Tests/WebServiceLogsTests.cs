@@ -71,6 +71,9 @@ namespace PrincipalLibrary.Tests.WebServiceLogs
             var pagina = WebServiceLogViewListInfo.Get(banco, filtro, "SolicitacaoDataHora DESC", 2, 3, "");
             Assert.Equal(ids.Skip(1), pagina.Select(x => x.Id));
             Assert.Equal(3, pagina.TotalRowCount);
+            Assert.Equal(2, WebServiceLogViewListInfo.Get(banco, filtro, "", 2, 3, "").Count);
+            Banco.ComSegundoServidor("RestWSLog", () => Assert.Equal(new[] { ids[1], ids[1] },
+                WebServiceLogViewListInfo.Get(banco, filtro, "SolicitacaoDataHora DESC", 3, 4, "TODOS").Select(x => x.Id)));
             Assert.Equal(ids[0], WebServiceLogViewListInfo.Get(banco, filtro, "SolicitacaoDataHora DESC", 1, 1, "").Single().Id);
             Assert.Contains(WebServiceLogViewListInfo.GetId(banco, filtro), ids);
             Assert.True(WebServiceLogViewListInfo.TryGet(banco, filtro, "TODOS", out var todos).Sucesso);
