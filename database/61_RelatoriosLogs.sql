@@ -10,7 +10,7 @@ CREATE TABLE dbo.Principal_RelatorioLog (
 	Descricao nvarchar(max) NULL,
 	TipoServico nvarchar(30) NULL,
 	Parametros nvarchar(max) NULL,
-	IpSolicitante nvarchar(15) NULL,
+	IpSolicitante nvarchar(45) NULL,
 	CONSTRAINT PK_Principal_RelatorioLog PRIMARY KEY (Id)
 )
 GO
@@ -37,7 +37,7 @@ CREATE PROCEDURE dbo.Principal_RelatorioLog_Add
 	@Descricao nvarchar(max) = NULL,
 	@TipoServico nvarchar(30) = NULL,
 	@Parametros nvarchar(max) = NULL,
-	@IpSolicitante nvarchar(15) = NULL
+	@IpSolicitante nvarchar(45) = NULL
 AS
 BEGIN
 	INSERT INTO dbo.Principal_RelatorioLog (Id, Servico, Solicitacao, UsuarioLogin, Resposta, TempoProcessamento, Descricao, TipoServico, Parametros, IpSolicitante)
@@ -54,7 +54,7 @@ CREATE PROCEDURE dbo.Principal_RelatorioLog_Update
 	@Descricao nvarchar(max) = NULL,
 	@TipoServico nvarchar(30) = NULL,
 	@Parametros nvarchar(max) = NULL,
-	@IpSolicitante nvarchar(15) = NULL
+	@IpSolicitante nvarchar(45) = NULL
 AS
 BEGIN
 	UPDATE dbo.Principal_RelatorioLog SET Servico = @Servico, Solicitacao = @Solicitacao, UsuarioLogin = @UsuarioLogin, Resposta = @Resposta,

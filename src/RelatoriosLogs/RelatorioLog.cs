@@ -254,9 +254,9 @@ namespace PrincipalLibrary.RelatoriosLogs {
             this.ValidationRules.AddRule(CommonRules.StringMaxLength, new CommonRules.MaxLengthRuleArgs("TipoServico", 30));
             // Parametros is required but has no length limit.
             this.ValidationRules.AddRule(CommonRules.StringRequired, "Parametros");
-            // The IP has a length limit only and is optional; 15 characters fits a dotted IPv4
-            // address.
-            this.ValidationRules.AddRule(CommonRules.StringMaxLength, new CommonRules.MaxLengthRuleArgs("IpSolicitante", 15));
+            // The IP has a length limit only and is optional; 45 characters fits any IPv6 address,
+            // an IPv4-mapped one included.
+            this.ValidationRules.AddRule(CommonRules.StringMaxLength, new CommonRules.MaxLengthRuleArgs("IpSolicitante", 45));
         }
 
         protected override void AddBusinessRules() {
@@ -705,7 +705,7 @@ namespace PrincipalLibrary.RelatoriosLogs {
         /// arguments.
         /// </summary>
         public static void GeraLog(String parametros, String servico, DateTime solicitacao, String ipSolicitante, String tipoServico, String usuarioLogin) {
-            var relatorioLog = new RelatorioLog();
+            var relatorioLog = RelatorioLog.New();
             relatorioLog.Descricao = "Log";
             relatorioLog.Parametros = parametros;
             // Resposta must be set before TempoProcessamento, because the elapsed time is computed

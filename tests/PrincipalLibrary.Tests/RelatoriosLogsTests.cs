@@ -52,10 +52,10 @@ namespace PrincipalLibrary.Tests.RelatoriosLogs
         {
             var log = RelatorioLog.New();
             log.UsuarioLogin = new string('u', 31);
-            log.IpSolicitante = "192.168.100.1000";
+            log.IpSolicitante = "ffff:ffff:ffff:ffff:ffff:ffff:255.255.255.2555";
             var mensagem = RelatorioLog.TrySave(ref log);
             foreach (var texto in new[] { "'Servico' é obrigatório", "'Descricao' é obrigatório", "'TipoServico' é obrigatório", "'Parametros' é obrigatório",
-                "'UsuarioLogin' não pode ter mais de 30", "'IpSolicitante' não pode ter mais de 15" })
+                "'UsuarioLogin' não pode ter mais de 30", "'IpSolicitante' não pode ter mais de 45" })
                 Assert.Contains(texto, mensagem.Texto);
 
             var repetido = Novo(NovoUsuario(), DateTime.Now);
@@ -71,6 +71,8 @@ namespace PrincipalLibrary.Tests.RelatoriosLogs
             var log = RelatorioLogViewListInfo.Get($"UsuarioLogin = '{usuario}'").Single();
             Assert.Equal(("Log", "Boletos", "mes=12", "10.0.0.2", "Relatorio"), (log.Descricao, log.Servico, log.Parametros, log.IpSolicitante, log.TipoServico));
             Assert.InRange(log.TempoProcessamento, 2, 3);
+            RelatorioLog.GeraLog("mes=12", "Boletos", DateTime.Now, "fe80::1ff:fe23:4567:890a", "Relatorio", usuario + "6");
+            Assert.Equal("fe80::1ff:fe23:4567:890a", RelatorioLogViewListInfo.Get($"UsuarioLogin = '{usuario}6'").Single().IpSolicitante);
             var inicio = new DateTime(2024, 5, 10, 10, 0, 0);
             Assert.Equal(92.346f, RelatorioLog.ConverterToFloat(inicio, inicio.AddTicks(923456000)));
         }
