@@ -1093,7 +1093,9 @@ namespace PrincipalLibrary.Historicos
             get { return this._servidorBancoDados; }
             set
             {
-                // Unlike the other string filters, null is not turned into empty text here.
+                if (value == null)
+                    value = string.Empty;
+
                 if (!this._servidorBancoDados.Equals(value))
                 {
                     this._servidorBancoDados = value;
@@ -1332,22 +1334,22 @@ namespace PrincipalLibrary.Historicos
             // group. That group is ANDed with all the specific filters above it.
             if (_genericFilter != string.Empty)
             {
-                // The parsed value is written back into the field. A second call to GetFilter
-                // therefore parses text that has already been parsed once.
-                _genericFilter = FilterParser.Parse(_genericFilter);
+                // The parsed value is kept apart from the field, so a second call to GetFilter
+                // parses the text as typed again.
+                string genericFilter = FilterParser.Parse(_genericFilter);
 
                 sb.Append(@"(");
-                sb.Append(string.Format("Objeto LIKE '%{0}%' OR ", _genericFilter));
-                sb.Append(string.Format("Operacao LIKE '%{0}%' OR ", _genericFilter));
-                sb.Append(string.Format("Usuario LIKE '%{0}%' OR ", _genericFilter));
-                sb.Append(string.Format("PropriedadeNome LIKE '%{0}%' OR ", _genericFilter));
-                sb.Append(string.Format("CampoNome LIKE '%{0}%' OR ", _genericFilter));
+                sb.Append(string.Format("Objeto LIKE '%{0}%' OR ", genericFilter));
+                sb.Append(string.Format("Operacao LIKE '%{0}%' OR ", genericFilter));
+                sb.Append(string.Format("Usuario LIKE '%{0}%' OR ", genericFilter));
+                sb.Append(string.Format("PropriedadeNome LIKE '%{0}%' OR ", genericFilter));
+                sb.Append(string.Format("CampoNome LIKE '%{0}%' OR ", genericFilter));
                 // ValorAnterior and ValorAtual are matched without surrounding % wildcards, both
                 // here and in the specific filters. These two columns match the whole value unless
                 // the user types wildcards, while the other columns match any substring.
-                sb.Append(string.Format("ValorAnterior LIKE '{0}' OR ", _genericFilter));
-                sb.Append(string.Format("ValorAtual LIKE '{0}' OR ", _genericFilter));
-                sb.Append(string.Format("VersaoAplicacao LIKE '%{0}%' OR ", _genericFilter));
+                sb.Append(string.Format("ValorAnterior LIKE '{0}' OR ", genericFilter));
+                sb.Append(string.Format("ValorAtual LIKE '{0}' OR ", genericFilter));
+                sb.Append(string.Format("VersaoAplicacao LIKE '%{0}%' OR ", genericFilter));
                 sb.Append(@")");
             }
 

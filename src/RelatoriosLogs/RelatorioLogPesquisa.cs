@@ -334,7 +334,7 @@ namespace PrincipalLibrary.RelatoriosLogs
 			if(!string.IsNullOrEmpty(_solicitacaoDataHoraAte))
 			{
 			    DateTime minValue = DateTime.MinValue;
-				DateTime.TryParse(_solicitacaoDataHoraAte, out minValue);
+				bool dataValida = DateTime.TryParse(_solicitacaoDataHoraAte, out minValue);
 
 				var maxValue = minValue.Date;
 					maxValue = maxValue.AddDays(1);
@@ -346,7 +346,7 @@ namespace PrincipalLibrary.RelatoriosLogs
                     DateTime.TryParse(_solicitacaoDataHoraAte, out minValue);
 				}
 				
-			    if (minValue != DateTime.MinValue)
+			    if (dataValida && minValue != DateTime.MinValue)
 			         filter.Append(string.Format("Solicitacao <= '{0}' AND ", minValue.ToString("s")));
 			}
 			if(!string.IsNullOrEmpty(_usuarioLogin))

@@ -431,7 +431,7 @@ namespace PrincipalLibrary.SqlLog
             if (!String.IsNullOrEmpty(SolicitacaoDataHoraAte))
             {
                 DateTime _SolicitacaoDataHoraAte = DateTime.MinValue;
-                DateTime.TryParse(SolicitacaoDataHoraAte, out _SolicitacaoDataHoraAte);
+                bool dataValida = DateTime.TryParse(SolicitacaoDataHoraAte, out _SolicitacaoDataHoraAte);
                 if (!_horaFinal.Equals("00:00:00"))
                 {
                     // Like the start bound, this writes the combined text back into the field,
@@ -440,7 +440,7 @@ namespace PrincipalLibrary.SqlLog
                     DateTime.TryParse(_solicitacaoDataHoraAte, out _SolicitacaoDataHoraAte);
                 }
 
-                if (_SolicitacaoDataHoraAte != DateTime.MinValue)
+                if (dataValida && _SolicitacaoDataHoraAte != DateTime.MinValue)
                 {
                     strFilter.Append("SolicitacaoDataHora <= ? AND ");
                     filterParams.Add(_SolicitacaoDataHoraAte);
@@ -728,10 +728,10 @@ namespace PrincipalLibrary.SqlLog
             _comandoSql = string.Empty;
             _comandoParametros = string.Empty;
             _comandoDeConsulta = string.Empty;
-            // The request-date range defaults to today in the current culture's short date format,
-            // so a new search is limited to today's log.
-            _solicitacaoDataHoraDe = DateTime.Now.ToShortDateString();
-            _solicitacaoDataHoraAte = DateTime.Now.ToShortDateString();
+            // The request-date range defaults to the days of the hour window below in the current
+            // culture's short date format, so a new search near midnight spans both days.
+            _solicitacaoDataHoraDe = DateTime.Now.AddHours(-1).ToShortDateString();
+            _solicitacaoDataHoraAte = DateTime.Now.AddHours(1).ToShortDateString();
             _respostaDataHoraDe = string.Empty;
             _respostaDataHoraAte = string.Empty;
             _pilhaExecucao = string.Empty;

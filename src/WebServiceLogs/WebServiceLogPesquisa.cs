@@ -700,6 +700,7 @@ namespace PrincipalLibrary.WebServiceLogs
             get { return _servidorBancoDados; }
             set
             {
+                if (value == null) value = String.Empty;
                 if (!_servidorBancoDados.Equals(value))
                 {
                     _servidorBancoDados = value;
@@ -749,7 +750,7 @@ namespace PrincipalLibrary.WebServiceLogs
             if (!String.IsNullOrEmpty(_solicitacaoDataHoraAte))
             {
                 DateTime dataFinal = DateTime.MinValue;
-                DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);
+                bool dataValida = DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);
 
                 DateTime add = dataFinal.Date;
                 add = add.AddDays(1);
@@ -761,7 +762,7 @@ namespace PrincipalLibrary.WebServiceLogs
                     DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);
                 }
 
-                if (dataFinal != DateTime.MinValue)
+                if (dataValida && dataFinal != DateTime.MinValue)
                 {
                     str.Append(String.Format("SolicitacaoDataHora <= '{0}' AND ", dataFinal.ToString("s")));
                 }
