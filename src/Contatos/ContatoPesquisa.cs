@@ -1419,12 +1419,16 @@ namespace PrincipalLibrary.Contatos
         {
           filter.Append(string.Format("UltimaAlteracaoUsuario LIKE '%{0}%' AND ", FilterParser.Parse(_ultimaAlteracaoUsuario)));
         }
-        // The entry date is parsed here, but no clause is appended for it, so setting
-        // EntradaDataHora alone does not narrow the results.
+        // The entry date matches the whole day it names, whatever its time of day. Text that fails
+        // to parse leaves DateTime.MinValue, and no clause is added for it.
         if (!string.IsNullOrEmpty(_entradaDataHora))
         {
           DateTime entradaDataHora = DateTime.MinValue;
           DateTime.TryParse(_entradaDataHora, out entradaDataHora);
+          if (entradaDataHora != DateTime.MinValue)
+          {
+            filter.Append(string.Format("EntradaDataHora >= '{0}' AND EntradaDataHora < '{1}' AND ", entradaDataHora.Date.ToString("s"), entradaDataHora.Date.AddDays(1).ToString("s")));
+          }
         }
 
 

@@ -104,10 +104,17 @@ namespace PrincipalLibrary.Contatos
 
         private void ExecuteFetch(CytatorSqlConnection cn, FilterCriteria criteria)
         {
-            string whereCondition = string.Empty;
-            if (criteria.Filter != string.Empty)
+            // com paginação o grupo entra no filtro do SQL, para que a página e o total sejam só do grupo
+            string filter = criteria.Filter;
+            if (criteria.RowEnd > 0 && criteria.GrupoGerencialId != Guid.Empty)
             {
-                whereCondition = " WHERE " + criteria.Filter;
+                filter = "Principal_GrupoGerencialId = @GrupoGerencialId" + (filter != string.Empty ? " AND (" + filter + ")" : string.Empty);
+            }
+
+            string whereCondition = string.Empty;
+            if (filter != string.Empty)
+            {
+                whereCondition = " WHERE " + filter;
             }
 
             string orderByCondition = string.Empty;
@@ -131,8 +138,8 @@ namespace PrincipalLibrary.Contatos
                     cmdText = string.Format("SELECT TOP {3} * "
                         + "FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * "
                         + "FROM dbo.Principal_Contatos_View{1}) as Result "
-                        + "WHERE Row >= {2} AND Row <= {3}",
-                        orderByCondition, whereCondition, criteria.RowStart, criteria.RowEnd);
+                        + "WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
+                        orderByCondition == string.Empty ? " ORDER BY (SELECT NULL)" : orderByCondition, whereCondition, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
@@ -144,6 +151,10 @@ namespace PrincipalLibrary.Contatos
             {
                 cm.CommandType = System.Data.CommandType.Text;
                 cm.CommandText = cmdText;
+                if (criteria.RowEnd > 0 && criteria.GrupoGerencialId != Guid.Empty)
+                {
+                    cm.Parameters.AddWithValue("@GrupoGerencialId", criteria.GrupoGerencialId);
+                }
 
                 using (SafeDataReader dr = new SafeDataReader(cm.ExecuteReader()))
                 {
@@ -162,13 +173,13 @@ namespace PrincipalLibrary.Contatos
             // pega o número total de linhas da Grid caso especificado 
             // através da extensão do método Get()
             _totalRowCount = Count;
-            if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
+            if (criteria.RowStart > 0 && criteria.RowEnd > 0)
             {
                 if ((criteria.RowEnd - criteria.RowStart + 1) == Count)
                 {
                     if (criteria.RetrieveTotalRowCount)
                     {
-                        _totalRowCount = GetCount(criteria.Filter);
+                        _totalRowCount = Csla.DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter, criteria.GrupoGerencialId)).Count;
                     }
                 }
                 else
@@ -235,10 +246,17 @@ namespace PrincipalLibrary.Contatos
             }
 
             private string _filter = string.Empty;
+            private Guid _grupoGerencialId = Guid.Empty;
 
             public GetCountCommand(string filter)
             {
                 _filter = filter;
+            }
+
+            public GetCountCommand(string filter, Guid grupoGerencialId)
+            {
+                _filter = filter;
+                _grupoGerencialId = grupoGerencialId;
             }
 
             protected override void DataPortal_Execute()
@@ -263,6 +281,10 @@ namespace PrincipalLibrary.Contatos
                         }
                         cm.CommandType = System.Data.CommandType.Text;
                         cm.CommandText = cmdText;
+                        if (_grupoGerencialId != Guid.Empty)
+                        {
+                            cm.Parameters.AddWithValue("@GrupoGerencialId", _grupoGerencialId);
+                        }
 
                         object result = cm.ExecuteScalar();
                         if (result != null)
@@ -527,9 +549,9 @@ namespace PrincipalLibrary.Contatos
             string where = string.Empty;
             try
             {
-                if (razaoSocial.Length < 3)
+                if (id == Guid.Empty && razaoSocial.Length < 3)
                 {
-                    return null;
+                    return retorno;
                 }
                 if (id != Guid.Empty)
                 {

@@ -225,7 +225,9 @@ namespace PrincipalLibrary.Tests.Contatos
             var lista = ContatoViewListInfo.Get(filtro, "Nome_RazaoSocial", 2, 3, c.Grupo);
             Assert.Equal(new[] { c.Bruno.Id, c.Carla.Id }, Ids(lista));
             Assert.Equal(c.Bruno.NomeFantasia, lista.Single(x => x.Id == c.Bruno.Id).NomeFantasia);
-            Assert.Equal(4, lista.TotalRowCount);
+            Assert.Equal(3, lista.TotalRowCount);
+            Assert.Equal(new[] { c.Carla.Id, c.Bruno.Id }, Ids(ContatoViewListInfo.Get(filtro, "Nome_RazaoSocial DESC", 1, 2, c.Grupo)));
+            Assert.Equal(2, ContatoViewListInfo.Get(filtro, "", 2, 3, c.Grupo).Count);
             Assert.Equal(3, ContatoViewListInfo.Get(c.Grupo).Count(x => x.NomeRazaoSocial.EndsWith(c.Marca)));
             Assert.Equal(new[] { c.Ana.Id, c.Bruno.Id }, Ids(ContatoViewListInfo.GetAtivos(c.Grupo)).OrderBy(x => x == c.Bruno.Id));
             Assert.Equal(new[] { c.Carla.Id }, Ids(ContatoViewListInfo.Get(c.Grupo, false)));
@@ -243,6 +245,10 @@ namespace PrincipalLibrary.Tests.Contatos
             Assert.Equal(1, total);
             Assert.True(ContatoViewListInfo.TryGetById(pesquisa.GetFilter(), out Guid id).Sucesso);
             Assert.Equal(c.Carla.Id, id);
+            pesquisa.EntradaDataHora = DateTime.Today.ToString("d");
+            Assert.Equal(c.Carla.Id, ContatoViewListInfo.GetId(pesquisa.GetFilter()));
+            pesquisa.EntradaDataHora = DateTime.Today.AddDays(-1).ToString("d");
+            Assert.Equal(0, ContatoViewListInfo.GetCount(pesquisa.GetFilter()));
             Assert.True(ContatoViewListInfo.TryGetById(c.Ana.Id, out var lista).Sucesso);
             Assert.Equal(c.Ana.CpfCnpj, lista.Single().CpfCnpj);
         }
@@ -274,7 +280,9 @@ namespace PrincipalLibrary.Tests.Contatos
             Assert.True(ContatoViewListInfo.TryGetByCpfCnpjNomeRazaoSocial(c.Grupo, c.Marca, 1, 10, out var lista).Sucesso);
             Assert.Equal(ativos, Ids(lista));
             Assert.Equal(ativos, Ids(ContatoViewListInfo.GetByDescricao(c.Grupo, c.Marca)));
-            Assert.Null(ContatoViewListInfo.TryGetPorIdRazaoSocialAutoComplete(Guid.Empty, "An", "", 1, 10, c.Grupo, out lista));
+            Assert.True(ContatoViewListInfo.TryGetPorIdRazaoSocialAutoComplete(Guid.Empty, "An", "", 1, 10, c.Grupo, out lista).Sucesso);
+            Assert.True(ContatoViewListInfo.TryGetPorIdRazaoSocialAutoComplete(c.Ana.Id, "An", "", 1, 10, c.Grupo, out lista).Sucesso);
+            Assert.Equal(new[] { c.Ana.Id }, Ids(lista));
             Assert.True(ContatoViewListInfo.TryGetPorIdRazaoSocialAutoComplete(Guid.Empty, c.Marca, "Nome_RazaoSocial", 1, 10, c.Grupo, out lista).Sucesso);
             Assert.Equal(new[] { c.Ana.Id, c.Bruno.Id, c.Carla.Id }, Ids(lista));
         }
