@@ -102,9 +102,9 @@ namespace PrincipalLibrary.ContatosTipos
                 clausulaWhere.Append(string.Format("Descricao LIKE '%{0}%' AND ", FilterParser.Parse(_descricao)));
             if (_genericFilter != string.Empty)
             {
-                _genericFilter = FilterParser.Parse(_genericFilter);
+                string genericFilter = FilterParser.Parse(_genericFilter);
                 clausulaWhere.Append("(");
-                clausulaWhere.Append(string.Format("Descricao LIKE '%{0}%' OR ", _genericFilter));
+                clausulaWhere.Append(string.Format("Descricao LIKE '%{0}%' OR ", genericFilter));
                 clausulaWhere.Append(")");
             }
 

@@ -207,14 +207,14 @@ namespace PrincipalLibrary.GruposGerenciais
 
             if (_genericFilter != string.Empty)
             {
-                _genericFilter = FilterParser.Parse(_genericFilter);
+                string genericFilter = FilterParser.Parse(_genericFilter);
                 sbWhere.Append(@"(");
-                sbWhere.Append(String.Format(@"Nome LIKE '%{0}%' OR ", _genericFilter));
-                sbWhere.Append(String.Format(@"Observacao LIKE '%{0}%' OR ", _genericFilter));
-                sbWhere.Append(String.Format(@"ResponsavelNome LIKE '%{0}%' OR ", _genericFilter));
-                sbWhere.Append(String.Format(@"ResponsavelTelefoneDDD LIKE '%{0}%' OR ", _genericFilter));
-                sbWhere.Append(String.Format(@"ResponsavelTelefone LIKE '%{0}%' OR ", _genericFilter));
-                sbWhere.Append(String.Format(@"NomeIdentificacaoRapida LIKE '%{0}%' OR ", _genericFilter));
+                sbWhere.Append(String.Format(@"Nome LIKE '%{0}%' OR ", genericFilter));
+                sbWhere.Append(String.Format(@"Observacao LIKE '%{0}%' OR ", genericFilter));
+                sbWhere.Append(String.Format(@"ResponsavelNome LIKE '%{0}%' OR ", genericFilter));
+                sbWhere.Append(String.Format(@"ResponsavelTelefoneDDD LIKE '%{0}%' OR ", genericFilter));
+                sbWhere.Append(String.Format(@"ResponsavelTelefone LIKE '%{0}%' OR ", genericFilter));
+                sbWhere.Append(String.Format(@"NomeIdentificacaoRapida LIKE '%{0}%' OR ", genericFilter));
                 sbWhere.Append(@")");
             }
 
@@ -555,7 +555,7 @@ namespace PrincipalLibrary.GruposGerenciais
                 {
                     sqlCommandText = String.Format(@"SELECT TOP {3} * FROM (SELECT " +
                         "ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_GruposGerenciais_View WITH (NOLOCK) {1}) as Result " +
-                        "WHERE Row >= {2} AND Row <= {3}", sqlOrderByString, sqlFilterString, criteria.RowStart, criteria.RowEnd);
+                        "WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sqlOrderByString == string.Empty ? " ORDER BY (SELECT NULL)" : sqlOrderByString, sqlFilterString, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
@@ -579,7 +579,7 @@ namespace PrincipalLibrary.GruposGerenciais
 
             _totalRowCount = this.Count;
 
-            if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
+            if (criteria.RowStart > 0 && criteria.RowEnd > 0)
             {
                 if ((criteria.RowEnd - criteria.RowStart + 1) == this.Count)
                 {

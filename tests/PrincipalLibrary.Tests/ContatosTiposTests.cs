@@ -87,6 +87,10 @@ namespace PrincipalLibrary.Tests.ContatosTipos
             lista = ContatoTipoList.Get(true);
             Assert.Equal(Guid.Empty, lista[0].Id);
             Assert.Contains(lista, x => x.Id == b.Id);
+            var pesquisa = ContatoTipoPesquisa.New();
+            pesquisa.GenericFilter = Novo("D3", marca + " D'Ouro").Descricao;
+            pesquisa.GetFilter();
+            Assert.Equal("D3", ContatoTipoList.Get(pesquisa.GetFilter(), false).Single().Codigo);
         }
 
         [Fact]

@@ -153,12 +153,17 @@ namespace PrincipalLibrary.Tests.GruposGerenciais
             Assert.True(GrupoGerencialViewListInfo.TryGet(pesquisa, "Nome", 2, 3, out lista).Sucesso);
             Assert.Equal(new[] { b.Id, c.Id }, lista.Select(x => x.Id));
             Assert.Equal(3, lista.TotalRowCount);
+            Assert.Equal(2, GrupoGerencialViewListInfo.Get(pesquisa.GetFilter(), "", 2, 3).Count);
             Assert.True(GrupoGerencialViewListInfo.TryGetCount(pesquisa, out var total).Sucesso);
             Assert.Equal(3, total);
 
             var generica = GrupoGerencialPesquisa.New();
             generica.GenericFilter = marca;
             Assert.Equal(3, GrupoGerencialViewListInfo.GetCount(generica.GetFilter()));
+            var d = Grupos.Novo(marca + " D'Oeste");
+            generica.GenericFilter = d.Nome;
+            Assert.Equal(1, GrupoGerencialViewListInfo.GetCount(generica.GetFilter()));
+            Assert.Equal(d.Id, GrupoGerencialViewListInfo.GetId(generica.GetFilter()));
             pesquisa.Nome = marca + " B";
             Assert.Equal(b.Id, GrupoGerencialViewListInfo.GetId(pesquisa.GetFilter()));
             Assert.True(GrupoGerencialViewListInfo.TryGetById(c.Id, out lista).Sucesso);
