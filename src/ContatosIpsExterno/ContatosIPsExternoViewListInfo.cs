@@ -139,8 +139,8 @@ namespace PrincipalLibrary.ContatosIpsExterno
                 }
                 else
                 {
-                    strSql = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_ContatosIPsExterno_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}",
-                            order, filter, criteria.RowStart, criteria.RowEnd);
+                    strSql = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_ContatosIPsExterno_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
+                            order == string.Empty ? " ORDER BY (SELECT NULL)" : order, filter, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
@@ -160,7 +160,7 @@ namespace PrincipalLibrary.ContatosIpsExterno
                 }
             }
             _totalRowCount = Count;
-            if ((criteria.RowStart > 0) && (criteria.RowEnd > 0) && (criteria.RowStart != criteria.RowEnd))
+            if ((criteria.RowStart > 0) && (criteria.RowEnd > 0))
             {
                 if (criteria.RowEnd - criteria.RowStart + 1 == Count)
                 {

@@ -238,8 +238,8 @@ namespace PrincipalLibrary.MunicipioHomologado
                 }
                 else
                 {
-                    commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Fiscal_MunicipiosHomologados_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}",
-                        sortOrderClause,
+                    commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Fiscal_MunicipiosHomologados_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
+                        sortOrderClause == string.Empty ? " ORDER BY (SELECT NULL)" : sortOrderClause,
                         filterClause,
                         criteria.RowStart,
                         criteria.RowEnd);
@@ -262,7 +262,7 @@ namespace PrincipalLibrary.MunicipioHomologado
                 }
             }
             _totalRowCount = this.Count;
-            if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
+            if (criteria.RowStart > 0 && criteria.RowEnd > 0)
             {
                 if (criteria.RowEnd - criteria.RowStart + 1 == this.Count
                     )

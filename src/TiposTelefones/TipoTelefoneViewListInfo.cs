@@ -71,7 +71,7 @@ namespace PrincipalLibrary.TiposTelefones
 
         #endregion
 
-        public TipoTelefoneViewChildInfo FindBy(int id)
+        public TipoTelefoneViewChildInfo FindBy(Guid id)
         {
             foreach (TipoTelefoneViewChildInfo tipotelefoneview in this)
             {
@@ -296,8 +296,8 @@ namespace PrincipalLibrary.TiposTelefones
                 else
                 {
                     cmdCommand = string.Format(
-                        "SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_TiposTelefone_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}",
-                        orderClause,
+                        "SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_TiposTelefone_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
+                        orderClause == string.Empty ? " ORDER BY (SELECT NULL)" : orderClause,
                         whereClause,
                         criteria.RowStart,
                         criteria.RowEnd);
@@ -326,7 +326,7 @@ namespace PrincipalLibrary.TiposTelefones
 
             _totalRowCount = this.Count;
 
-            if ((criteria.RowStart > 0) && (criteria.RowEnd > 0) && (criteria.RowStart != criteria.RowEnd))
+            if ((criteria.RowStart > 0) && (criteria.RowEnd > 0))
             {
                 if ((criteria.RowEnd - criteria.RowStart + 1) == this.Count)
                 {

@@ -38,6 +38,7 @@ namespace PrincipalLibrary.Tests.ContatosIpsExterno
             Assert.True(ContatosIPsExternoViewListInfo.TryGet(filtro, "IncluidoDataHora", 2, 3, out lista).Sucesso);
             Assert.Equal(ids.Skip(1), lista.Select(x => x.Id));
             Assert.Equal(3, lista.TotalRowCount);
+            Assert.Equal(2, ContatosIPsExternoViewListInfo.Get(filtro, "", 2, 3).Count);
             Assert.Empty(ContatosIPsExternoViewListInfo.Get(string.Format("ContatoId = '{0}'", Guid.NewGuid())));
         }
 

@@ -48,6 +48,7 @@ namespace PrincipalLibrary.Tests.MunicipioHomologado
             var pagina = MunicipioHomologadoViewListInfo.Get(filtro, "Municipio DESC", 2, 3);
             Assert.Equal(new[] { b, a }, pagina.Select(m => m.CodIbge));
             Assert.Equal(3, pagina.TotalRowCount);
+            Assert.Equal(2, MunicipioHomologadoViewListInfo.Get(filtro, "", 2, 3).Count);
             Assert.Equal(3, MunicipioHomologadoViewListInfo.GetCount(filtro));
             Assert.Equal(c, MunicipioHomologadoViewListInfo.GetCodIbge(string.Format("Municipio = '{0} C'", nome)));
 

@@ -122,6 +122,8 @@ namespace PrincipalLibrary.Tests.TiposTelefones
             lista = TipoTelefoneViewListInfo.Get(pesquisa, "Nome", 2, 3);
             Assert.Equal(new[] { b.Id, c.Id }, lista.Select(x => x.Id));
             Assert.Equal(3, lista.TotalRowCount);
+            Assert.Equal(c.Id, lista.FindBy(c.Id).Id);
+            Assert.Equal(2, TipoTelefoneViewListInfo.Get(pesquisa, "", 2, 3).Count);
             Assert.True(TipoTelefoneViewListInfo.TryGetCount(pesquisa, out var total, out mensagem));
             Assert.Equal(3, total);
 
