@@ -143,6 +143,7 @@ namespace PrincipalLibrary.Reclamacoes
                 {
                     _tipo = value;
                     PropertyHasChanged("Tipo");
+                    PropertyHasChanged("TipoString");
                 }
             }
         }
@@ -382,6 +383,7 @@ namespace PrincipalLibrary.Reclamacoes
                 {
                     _situacao = value;
                     PropertyHasChanged("Situacao");
+                    PropertyHasChanged("SituacaoString");
                 }
             }
         }
@@ -833,6 +835,8 @@ namespace PrincipalLibrary.Reclamacoes
                 }
                 catch (SqlException ex)
                 {
+                    // The procedure sets the number before its insert fails, so the message can name it.
+                    _numeroAbreviado = Convert.ToString(cm.Parameters["@NumeroAbreviado"].Value);
                     CheckDataBaseRules(ex);
                 }
 
