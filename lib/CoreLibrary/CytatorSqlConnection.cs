@@ -13,6 +13,7 @@ namespace CoreLibrary
         private readonly string[] _connectionStrings;
         private readonly SqlConnection _sqlConnection;
         private string _connectionString;
+        private SqlTransaction _transaction;
 
         public CytatorSqlConnection(string connectionString) : this(new[] { connectionString }) { }
 
@@ -55,9 +56,20 @@ namespace CoreLibrary
             throw new DatabaseServerNotFoundException(lastError);
         }
 
+        /// <summary>
+        /// Inicia uma transação na conexão aberta; os comandos criados depois correm nela.
+        /// </summary>
+        public SqlTransaction BeginTransaction()
+        {
+            _transaction = _sqlConnection.BeginTransaction();
+            return _transaction;
+        }
+
         public CytatorSqlCommand CreateCommand()
         {
-            return new CytatorSqlCommand(_sqlConnection.CreateCommand());
+            SqlCommand command = _sqlConnection.CreateCommand();
+            command.Transaction = _transaction;
+            return new CytatorSqlCommand(command);
         }
 
         public void Dispose()

@@ -104,6 +104,7 @@ namespace PrincipalLibrary.ContatosTipos
             using (CytatorSqlConnection cn = new CytatorSqlConnection(CoreDatabase.PrincipalConnections))
             {
                 cn.Open();
+                SqlTransaction transaction = cn.BeginTransaction();
 
                 foreach (ContatoTipo item in DeletedList)
                     item.DeleteChild(cn);
@@ -121,6 +122,7 @@ namespace PrincipalLibrary.ContatosTipos
                         item.UpdateChild(cn);
                     }
                 }
+                transaction.Commit();
             }
             this.RaiseListChangedEvents = true;
         }

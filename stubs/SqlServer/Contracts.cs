@@ -69,6 +69,9 @@ public interface ISqlSession
     List<ResultItem> ExecuteRpc(string procedure, List<Parameter> parameters);
     /// <summary>Rows of a BULK LOAD after an "insert bulk table (...)" batch; values in the given columns' order.</summary>
     List<ResultItem> BulkInsert(string table, List<ColumnInfo> columns, List<object[]> rows);
+    /// <summary>Begins this connection's transaction (begin), or commits (commit) or rolls it back.
+    /// One transaction at a time; the other connections' statements are not kept apart from it.</summary>
+    List<ResultItem> Transaction(bool begin, bool commit);
 }
 
 /// <summary>The server: databases kept in SQLite, scripts run at start.</summary>

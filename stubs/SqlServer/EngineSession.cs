@@ -74,6 +74,8 @@ sealed partial class Session : ISqlSession
         _out.Add(new RowCountItem { Count = InsertRows(t, cols, vals, new Frame { Db = t.Db }) });
     });
 
+    public List<ResultItem> Transaction(bool begin, bool commit) => Run(() => E.Exec(begin ? "BEGIN" : commit ? "COMMIT" : "ROLLBACK"));
+
     List<ResultItem> Run(Action a)
     {
         lock (E.Sync)

@@ -1,5 +1,5 @@
 // SQL Server stand-in: the TDS listener and one connection's message loop (PRELOGIN, LOGIN7, batches, RPC,
-// attention, bulk load), as Mono's System.Data.SqlClient speaks them.
+// attention, bulk load, transaction manager), as Mono's System.Data.SqlClient speaks them.
 using System.Buffers.Binary;
 using System.Net;
 using System.Net.Sockets;
@@ -50,6 +50,7 @@ sealed class TdsConnection
     string loginDatabase = "";
     ISqlSession session;
     string bulkTable;
+    bool inTransaction;
 
     public TdsConnection(ISqlEngine engine, TcpClient client, int spid)
     {
@@ -74,6 +75,7 @@ sealed class TdsConnection
         }
         catch (Exception e) when (e is IOException or SocketException or ObjectDisposedException) { }
         catch (Exception e) { Console.Error.WriteLine(e); }
+        finally { if (inTransaction) session.Transaction(false, false); }
     }
 
     (byte, byte, byte[]) ReadMessage()
@@ -133,6 +135,7 @@ sealed class TdsConnection
                 case 3: r.SkipAllHeaders(); Rpc(w, r); break;
                 case 6: DoneToken(w, Done, Attn, 0, 0); break;
                 case 7: BulkLoad(w, r); break;
+                case 14: r.SkipAllHeaders(); Transaction(w, r.UShort()); break;
                 default: throw new NotSupportedException($"TDS message type {type}");
             }
         }
@@ -194,6 +197,8 @@ sealed class TdsConnection
     // sp_reset_connection: a fresh session for a connection taken again from the pool.
     void Reset(TdsWriter w)
     {
+        if (inTransaction) session.Transaction(false, false);
+        inTransaction = false;
         session = engine.OpenSession(loginDatabase);
         bulkTable = null;
         w.Sized(0xE3, () => { w.Byte(18); w.Byte(0); w.Byte(0); });
@@ -285,6 +290,28 @@ sealed class TdsConnection
         var table = bulkTable;
         bulkTable = null;
         Results(w, Run(() => session.BulkInsert(table, columns, rows)), false);
+    }
+
+    // Transaction-manager request: begin (5), commit (7) or rollback (8) of the connection's transaction, answered
+    // by ENVCHANGE 8, 9 or 10 that carries its 8-byte descriptor as new (begin) or old value.
+    void Transaction(TdsWriter w, int request)
+    {
+        if (request is not (5 or 7 or 8)) throw new NotSupportedException($"Transaction-manager request {request}");
+        bool begin = request == 5;
+        var items = Run(() => session.Transaction(begin, request == 7));
+        if (!items.OfType<ErrorItem>().Any())
+        {
+            inTransaction = begin;
+            w.Sized(0xE3, () =>
+            {
+                w.Byte((byte)(begin ? 8 : request + 2));
+                if (!begin) w.Byte(0);
+                w.Byte(8);
+                w.Long(spid);
+                if (begin) w.Byte(0);
+            });
+        }
+        Results(w, items, false);
     }
 
     List<ResultItem> Run(Func<List<ResultItem>> call)

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Linq;
 using PrincipalLibrary.ContatosTipos;
 using PrincipalLibrary.Tests.GruposGerenciais;
@@ -122,6 +123,15 @@ namespace PrincipalLibrary.Tests.ContatosTipos
             Assert.Equal(new[] { "F2", "N1" }, lista.Select(x => x.Codigo));
             Assert.Equal(novo.Id, lista[1].Id);
             Assert.False(ContatoTipo.TryGet(sai.Id, out _).Sucesso);
+
+            // A table of another system that uses "N1", so that its delete is refused after that of "F2".
+            Banco.Executar("Principal", "CREATE TABLE dbo.Comercial_Propostas (Id uniqueidentifier NOT NULL, ContatoTipoId uniqueidentifier NOT NULL, " +
+                "CONSTRAINT FK_Comercial_Propostas_Principal_ContatosTipos FOREIGN KEY (ContatoTipoId) REFERENCES dbo.Principal_ContatosTipos (Id))");
+            Banco.Executar("Principal", "INSERT INTO dbo.Comercial_Propostas (Id, ContatoTipoId) VALUES (@p0, @p1)", Guid.NewGuid(), novo.Id);
+            lista.Remove(lista[0]);
+            lista.Remove(lista[0]);
+            Assert.Throws<SqlException>(() => lista.Save());
+            Assert.Equal(new[] { "F2", "N1" }, ContatoTipoList.Get(Filtro(marca), false).Select(x => x.Codigo));
         }
     }
 }
