@@ -106,7 +106,8 @@ namespace PrincipalLibrary.Contatos
         {
             // com paginação o grupo entra no filtro do SQL, para que a página e o total sejam só do grupo
             string filter = criteria.Filter;
-            if (criteria.RowEnd > 0 && criteria.GrupoGerencialId != Guid.Empty)
+            bool grupoNoFiltro = criteria.RowEnd > 0 && criteria.GrupoGerencialId != Guid.Empty;
+            if (grupoNoFiltro)
             {
                 filter = "Principal_GrupoGerencialId = @GrupoGerencialId" + (filter != string.Empty ? " AND (" + filter + ")" : string.Empty);
             }
@@ -151,7 +152,7 @@ namespace PrincipalLibrary.Contatos
             {
                 cm.CommandType = System.Data.CommandType.Text;
                 cm.CommandText = cmdText;
-                if (criteria.RowEnd > 0 && criteria.GrupoGerencialId != Guid.Empty)
+                if (grupoNoFiltro)
                 {
                     cm.Parameters.AddWithValue("@GrupoGerencialId", criteria.GrupoGerencialId);
                 }
@@ -253,9 +254,8 @@ namespace PrincipalLibrary.Contatos
                 _filter = filter;
             }
 
-            public GetCountCommand(string filter, Guid grupoGerencialId)
+            public GetCountCommand(string filter, Guid grupoGerencialId) : this(filter)
             {
-                _filter = filter;
                 _grupoGerencialId = grupoGerencialId;
             }
 

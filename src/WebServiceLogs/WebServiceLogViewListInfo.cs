@@ -139,18 +139,13 @@ namespace PrincipalLibrary.WebServiceLogs
               }
               catch (Exception ex)
               {
-                if (ex.Message.Contains("Não foi possível encontrar nenhum servidor de banco de dados disponível"))
-                {
-                  _conexoesComFalha.Add(connectionString.Split(new char[] { '=', ';' })[1]);
-                  continue;
-                }
-                else
+                if (!ex.Message.Contains("Não foi possível encontrar nenhum servidor de banco de dados disponível"))
                 {
                   if (i == CoreDatabase.RestWSLogConnections.Length - 1 && conexaoEstabelecida == false)
                     throw new Csla.DatabaseConnectionException(cn.SqlConnection, ex);
-                  _conexoesComFalha.Add(connectionString.Split(new char[] { '=', ';' })[1]);
-                  continue;
                 }
+                _conexoesComFalha.Add(connectionString.Split(new char[] { '=', ';' })[1]);
+                continue;
               }
 
               ExecuteFetch(cn, criteria);
