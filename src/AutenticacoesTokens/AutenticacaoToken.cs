@@ -356,7 +356,7 @@ namespace PrincipalLibrary.AutenticacoesTokens
       businessObject.MarkOld();
       // Objects that opt into history logging take a snapshot of their loaded fields. Later
       // changes are then compared against what came from the reader.
-      if ((object)businessObject is IHistoryLogging) ((INoticeable)(object)businessObject).StoreFields();
+      if (businessObject is IHistoryLogging) ((INoticeable)businessObject).StoreFields();
       return businessObject;
     }
 
@@ -374,10 +374,10 @@ namespace PrincipalLibrary.AutenticacoesTokens
 
       ExecuteDelete(cn, new DeleteCriteria(_id));
 
-      if ((object)this is IHistoryLogging)
+      if (this is IHistoryLogging)
       {
-        ((INoticeable)(object)this).NotifyDeleted();
-        ((INoticeable)(object)this).StoreFields();
+        ((INoticeable)this).NotifyDeleted();
+        ((INoticeable)this).StoreFields();
       }
       // After the row is gone the object counts as new again, so a later save would insert it
       // rather than update it.
