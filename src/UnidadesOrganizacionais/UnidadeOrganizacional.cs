@@ -2253,14 +2253,12 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
                 cm.CommandType = CommandType.StoredProcedure;
                 cm.CommandText = "Principal_UnidadesOrganizacionais_Delete";
                 cm.Parameters.AddWithValue("@Id", criteria.Id);
-                var count = 0;
 
                 try
                 {
                     // ExecuteNonQuery returns the number of rows the procedure reports as
                     // affected. Delete(Guid) returns this through criteria.RowCount.
-                    count = cm.ExecuteNonQuery();
-                    criteria.RowCount = count;
+                    criteria.RowCount = cm.ExecuteNonQuery();
                 }
                 catch (SqlException ex)
                 {

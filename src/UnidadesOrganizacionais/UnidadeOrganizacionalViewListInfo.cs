@@ -578,8 +578,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
 
         public static UnidadeOrganizacionalViewListInfo GetById(Guid id, bool verTodasAsEmpresas)
         {
-            string sql = FilterParser.Format("Id = '{0}'", id.ToString());
-            return Get(sql, verTodasAsEmpresas);
+            return Get(FilterParser.Format("Id = '{0}'", id.ToString()), verTodasAsEmpresas);
         }
 
         public static Guid GetId(string filter)
