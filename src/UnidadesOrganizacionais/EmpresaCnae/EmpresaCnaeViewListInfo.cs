@@ -199,19 +199,19 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 
 					using ( CytatorSqlCommand cm = cn.CreateCommand() )
 					{
-						string whereSql = "SELECT count(*) FROM dbo.Financeiro_EmpresaCnae_View WITH (NOLOCK)";
+						string sql = "SELECT count(*) FROM dbo.Financeiro_EmpresaCnae_View WITH (NOLOCK)";
 						if( this._filter != string.Empty )
 						{
-							whereSql = whereSql + " WHERE " + this._filter;
+							sql = sql + " WHERE " + this._filter;
 						}
 
 						cm.CommandType = CommandType.Text;
-						cm.CommandText = whereSql;
+						cm.CommandText = sql;
 						
-						object returnid = cm.ExecuteScalar();
-						if( returnid != null )
+						object count = cm.ExecuteScalar();
+						if( count != null )
 						{
-							_count = ( int )returnid;
+							_count = ( int )count;
 						}
 					}
 				}
@@ -254,14 +254,14 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnae
 
 					using ( CytatorSqlCommand cm = cn.CreateCommand() )
 					{
-						string whereSql = "SELECT Id FROM dbo.Financeiro_EmpresaCnae_View WITH (NOLOCK)";
+						string sql = "SELECT Id FROM dbo.Financeiro_EmpresaCnae_View WITH (NOLOCK)";
 						if( _filter != string.Empty )
 						{
-							whereSql = whereSql + " WHERE " + this._filter;
+							sql = sql + " WHERE " + this._filter;
 						}
 
 						cm.CommandType = CommandType.Text;
-						cm.CommandText = whereSql;
+						cm.CommandText = sql;
 						
 						object returnid = cm.ExecuteScalar();
 						if( returnid != null )
