@@ -263,8 +263,8 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.DescricoesAdicionais
             if (criteria.RowStart > 0 && criteria.RowEnd > 0)
             {
                 // caso a quantidade da lista corresponda a diferença do final e inicial esgotou as paginações total
-                int pagesTotal = (criteria.RowEnd - criteria.RowStart) + 1;
-                if (pagesTotal == this.Count)
+                int pageSize = (criteria.RowEnd - criteria.RowStart) + 1;
+                if (pageSize == this.Count)
                 {
                     // necessário o total pois existe uma próxima pagina
                     if (criteria.RetrieveTotalRowCount)
