@@ -35,12 +35,12 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
                 this.cnaeId = cnaeId;
             }
 
-            public FilterCriteria(string initialValue, Guid cnaeId, Guid cnaeServico)
+            public FilterCriteria(string initialValue, Guid cnaeId, Guid cnaeServicoId)
             {
                 InitialValue = initialValue;
                 InitialValueEnabled = true;
                 this.cnaeId = cnaeId;
-                CnaeServicoId = cnaeServico;
+                CnaeServicoId = cnaeServicoId;
             }
         }
 
