@@ -179,7 +179,7 @@ namespace PrincipalLibrary.Reclamacoes
                 // Setting the text goes through SmartDate parsing. The display format is
                 // dd/MM/yyyy, so for example "05/03/2024" reads as 5 March. Only this property is
                 // notified; ReclamacaoDataHora is not.
-                if (!_reclamacaoDataHora.Equals((object)value))
+                if (!_reclamacaoDataHora.Equals(value))
                 {
                     _reclamacaoDataHora.Text = value;
                     PropertyHasChanged("ReclamacaoDataHoraString");
@@ -854,7 +854,7 @@ namespace PrincipalLibrary.Reclamacoes
             cm.Parameters.AddWithValue("@Id", _id);
             // An empty Guid means there is no linked contact, so the parameter is sent as NULL
             // rather than as an all-zero Guid.
-            if (((Guid)_contatoId) != Guid.Empty)
+            if (_contatoId != Guid.Empty)
             {
                 cm.Parameters.AddWithValue("@ContatoId", _contatoId);
             }
@@ -991,7 +991,7 @@ namespace PrincipalLibrary.Reclamacoes
         private void AddUpdateParameters(CytatorSqlCommand cm)
         {
             cm.Parameters.AddWithValue("@Id", _id);
-            if (((Guid)_contatoId) != Guid.Empty)
+            if (_contatoId != Guid.Empty)
             {
                 cm.Parameters.AddWithValue("@ContatoId", _contatoId);
             }
