@@ -613,11 +613,11 @@ namespace PrincipalLibrary.ContatosTipos
             string item = string.Empty;
             if (contatoTipoId != Guid.Empty)
             {
-                ContatoTipo genero;
+                ContatoTipo contatoTipo;
                 
-                if (TryGet(contatoTipoId, out genero).Sucesso)
+                if (TryGet(contatoTipoId, out contatoTipo).Sucesso)
                 {
-                    item = genero.Descricao;
+                    item = contatoTipo.Descricao;
                 }
             }
 
