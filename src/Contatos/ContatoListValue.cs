@@ -33,9 +33,9 @@ namespace PrincipalLibrary.Contatos
       /// <summary>
       /// Without an initial value the flag stays false and no blank first entry is added.
       /// </summary>
-      public FilterCriteria(Guid gruposEmpresaId)
+      public FilterCriteria(Guid grupoGerencialId)
       {
-        GrupoGerencialId = gruposEmpresaId;
+        GrupoGerencialId = grupoGerencialId;
       }
     }
 
