@@ -632,7 +632,7 @@ namespace PrincipalLibrary.Reclamacoes
             reclamacao.FetchObject(dr);
             reclamacao.FetchChildren(dr);
             reclamacao.MarkOld();
-            ((INoticeable)reclamacao)?.StoreFields();
+            ((INoticeable)reclamacao).StoreFields();
             return reclamacao;
         }
 
