@@ -169,33 +169,33 @@ namespace PrincipalLibrary.Historicos
 
 		private void ExecuteFetch(CytatorSqlConnection cn, FilterCriteria criteria)
 		{
-			var sqlCommandText = string.Empty;
+			var whereClause = string.Empty;
 			if (criteria.Filter != string.Empty)
-				sqlCommandText = " WHERE " + criteria.Filter;
+				whereClause = " WHERE " + criteria.Filter;
 
-			var orderById = string.Empty;
+			var orderByClause = string.Empty;
 			if (criteria.SortOrder != string.Empty)
-				orderById = " ORDER BY " + criteria.SortOrder;
+				orderByClause = " ORDER BY " + criteria.SortOrder;
 
 			var queryText = string.Empty;
 			if (criteria.RowEnd > 0)
 			{
 				if (criteria.RowStart == 1)
 				{
-					queryText = string.Format("SELECT TOP {0} * FROM dbo.Historico_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, sqlCommandText, orderById);
+					queryText = string.Format("SELECT TOP {0} * FROM dbo.Historico_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, whereClause, orderByClause);
 				}
 				else
 				{
 					queryText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Historico_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
-						orderById == string.Empty ? " ORDER BY (SELECT NULL)" : orderById,
-						sqlCommandText,
+						orderByClause == string.Empty ? " ORDER BY (SELECT NULL)" : orderByClause,
+						whereClause,
 						criteria.RowStart,
 						criteria.RowEnd);
 				}
 			}
 			else
 			{
-				queryText = string.Format("SELECT * FROM dbo.Historico_View WITH (NOLOCK) {0}{1}", sqlCommandText, orderById);
+				queryText = string.Format("SELECT * FROM dbo.Historico_View WITH (NOLOCK) {0}{1}", whereClause, orderByClause);
 			}
 
 			using (var cm = cn.CreateCommand())
