@@ -1179,34 +1179,34 @@ namespace PrincipalLibrary.Historicos
             //RegistroDataHora
             if (!string.IsNullOrEmpty(this._registroDataHoraDe))
             {
-                DateTime RegistroDataHoraDe = DateTime.MinValue;
+                DateTime registroDataHoraDe = DateTime.MinValue;
                 // A lower bound that fails to parse leaves MinValue, and the condition is then
                 // skipped rather than raising an error.
-                DateTime.TryParse(this._registroDataHoraDe, out RegistroDataHoraDe);
+                DateTime.TryParse(this._registroDataHoraDe, out registroDataHoraDe);
 
-                if (RegistroDataHoraDe != DateTime.MinValue)
+                if (registroDataHoraDe != DateTime.MinValue)
                 {
                     // The "s" format gives a sortable ISO 8601 text without a time zone, for
                     // comparison against the stored column.
-                    sb.Append(string.Format("RegistroDataHora >= '{0}' AND ", RegistroDataHoraDe.ToString("s")));
+                    sb.Append(string.Format("RegistroDataHora >= '{0}' AND ", registroDataHoraDe.ToString("s")));
                 }
             }
             if (!string.IsNullOrEmpty(this._registroDataHoraAte))
             {
-                DateTime DataVencimentoAte = DateTime.MinValue;
+                DateTime registroDataHoraAte = DateTime.MinValue;
 
                 // The upper bound is made exclusive by moving it one day forward, so records from
                 // the whole entered day are included. For example, a value that parses to midnight
                 // of day D produces "RegistroDataHora < midnight of D+1". If the text does not
                 // parse, the value stays at MinValue and no upper bound is added.
-                if (DateTime.TryParse(this._registroDataHoraAte, out DataVencimentoAte))
+                if (DateTime.TryParse(this._registroDataHoraAte, out registroDataHoraAte))
                 {
-                    DataVencimentoAte = DataVencimentoAte.AddDays(1);
+                    registroDataHoraAte = registroDataHoraAte.AddDays(1);
                 }
 
-                if (DataVencimentoAte != DateTime.MinValue)
+                if (registroDataHoraAte != DateTime.MinValue)
                 {
-                    sb.Append(string.Format("RegistroDataHora < '{0}' AND ", DataVencimentoAte.ToString("s")));
+                    sb.Append(string.Format("RegistroDataHora < '{0}' AND ", registroDataHoraAte.ToString("s")));
                 }
             }
 
@@ -1356,16 +1356,16 @@ namespace PrincipalLibrary.Historicos
 
             // Without any filter the result is empty text. The two trim checks below are skipped
             // then, so Substring is never called on a string shorter than five characters.
-            string objetoString = sb.ToString();
+            string filter = sb.ToString();
 
 
             // The builder always ends with either " AND " from the last single-field condition or
             // ")" from the generic group. Only the first case is handled here, by cutting the last
             // five characters. For example, "Usuario LIKE '%x%' AND " becomes "Usuario LIKE
             // '%x%'".
-            if (objetoString != string.Empty && objetoString.Substring(objetoString.Length - 5, 5) == " AND ")
+            if (filter != string.Empty && filter.Substring(filter.Length - 5, 5) == " AND ")
             {
-                objetoString = objetoString.Remove(objetoString.Length - 5, 5);
+                filter = filter.Remove(filter.Length - 5, 5);
             }
 
             // When the generic group was appended, the text ends in " OR )". Removing four
@@ -1373,16 +1373,16 @@ namespace PrincipalLibrary.Historicos
             // parenthesis, so "(... OR VersaoAplicacao LIKE '%x%' OR )" becomes "(... OR
             // VersaoAplicacao LIKE '%x%')". The earlier conditions keep their trailing " AND ",
             // which now joins them to the group.
-            if (objetoString != string.Empty && objetoString.Substring(objetoString.Length - 5, 5) == " OR )")
+            if (filter != string.Empty && filter.Substring(filter.Length - 5, 5) == " OR )")
             {
-                objetoString = objetoString.Remove(objetoString.Length - 5, 4);
+                filter = filter.Remove(filter.Length - 5, 4);
             }
 
 
 
             // The built text is cached in _filter, so the Filter property returns the result of
             // the last GetFilter call. Before the first call it is empty.
-            _filter = objetoString;
+            _filter = filter;
             return _filter;
         }
 
