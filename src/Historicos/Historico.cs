@@ -584,7 +584,7 @@ namespace PrincipalLibrary.Historicos
                 List<Historico> historicoList = new List<Historico>();
 
                 // As in the other base class, the rows are built from the last property to the
-                // first and share the timestamp taken at 522.
+                // first and share the timestamp taken before the loop.
                 for (int i = historyLogProperties.Length - 1; i >= 0; i--)
                 {
                     Historico historico = Historico.New();
@@ -665,7 +665,7 @@ namespace PrincipalLibrary.Historicos
                 config.PrimaryKeyColumnName = "Id";
                 config.TableName = "Historicos";
 
-                // This works the same way as the bulk path at 401. The copy runs in the
+                // This works the same way as the bulk path of the other base class. The copy runs in the
                 // background, any exception stays inside the task, and the first history
                 // connection is used.
                 Task.Factory.StartNew(() =>
@@ -1160,7 +1160,7 @@ namespace PrincipalLibrary.Historicos
         private HistoricoPesquisa(Guid gruposGerenciaisId)
         {
             // Searches created through New start already filtered by this group. Guid.Empty adds
-            // no group condition at 1165.
+            // no group condition in GetFilter.
             _principal_GruposGerenciais_Id = gruposGerenciaisId;
         }
 
@@ -1224,7 +1224,7 @@ namespace PrincipalLibrary.Historicos
             if (_objetoArray != null && _objetoArray.Length > 0)
             {
                 // A single object name uses equality. Several names are joined into an IN list,
-                // and the trailing comma is removed at 1148. For example, {"A","B"} gives "Objeto
+                // and the trailing comma is removed below. For example, {"A","B"} gives "Objeto
                 // IN ('A','B')".
                 if (_objetoArray.Length == 1)
                 {
