@@ -407,8 +407,8 @@ namespace PrincipalLibrary.SqlLog
             }
             if (!String.IsNullOrEmpty(SolicitacaoDataHoraDe))
             {
-                DateTime _SolicitacaoDataHoraDe = DateTime.MinValue;
-                DateTime.TryParse(SolicitacaoDataHoraDe, out _SolicitacaoDataHoraDe);
+                DateTime solicitacaoDataHoraDe = DateTime.MinValue;
+                DateTime.TryParse(SolicitacaoDataHoraDe, out solicitacaoDataHoraDe);
                 // The hour is added only when it differs from midnight. The date is rewritten as
                 // dd/MM/yyyy plus a space plus HoraInicial, for example "dd/MM/yyyy 09:30:00", and
                 // parsed again with the current culture.
@@ -416,57 +416,57 @@ namespace PrincipalLibrary.SqlLog
                 {
                     // This writes into the backing field, so after GetFilter runs,
                     // SolicitacaoDataHoraDe also holds the combined date and hour.
-                    _solicitacaoDataHoraDe = _SolicitacaoDataHoraDe.ToString("dd/MM/yyyy") + " " + HoraInicial.ToString();
-                    DateTime.TryParse(_solicitacaoDataHoraDe, out _SolicitacaoDataHoraDe);
+                    _solicitacaoDataHoraDe = solicitacaoDataHoraDe.ToString("dd/MM/yyyy") + " " + HoraInicial.ToString();
+                    DateTime.TryParse(_solicitacaoDataHoraDe, out solicitacaoDataHoraDe);
                 }
                 // A failed TryParse leaves DateTime.MinValue, and then no clause or value is
                 // added.
-                if (_SolicitacaoDataHoraDe != DateTime.MinValue)
+                if (solicitacaoDataHoraDe != DateTime.MinValue)
                 {
                     strFilter.Append("SolicitacaoDataHora >= ? AND ");
-                    filterParams.Add(_SolicitacaoDataHoraDe);
+                    filterParams.Add(solicitacaoDataHoraDe);
                 }
             }
 
             if (!String.IsNullOrEmpty(SolicitacaoDataHoraAte))
             {
-                DateTime _SolicitacaoDataHoraAte = DateTime.MinValue;
-                bool dataValida = DateTime.TryParse(SolicitacaoDataHoraAte, out _SolicitacaoDataHoraAte);
+                DateTime solicitacaoDataHoraAte = DateTime.MinValue;
+                bool dataValida = DateTime.TryParse(SolicitacaoDataHoraAte, out solicitacaoDataHoraAte);
                 if (!_horaFinal.Equals("00:00:00"))
                 {
                     // Like the start bound, this writes the combined text back into the field,
                     // here _solicitacaoDataHoraAte.
-                    _solicitacaoDataHoraAte = _SolicitacaoDataHoraAte.ToString("dd/MM/yyyy") + " " + HoraFinal.ToString();
-                    DateTime.TryParse(_solicitacaoDataHoraAte, out _SolicitacaoDataHoraAte);
+                    _solicitacaoDataHoraAte = solicitacaoDataHoraAte.ToString("dd/MM/yyyy") + " " + HoraFinal.ToString();
+                    DateTime.TryParse(_solicitacaoDataHoraAte, out solicitacaoDataHoraAte);
                 }
 
-                if (dataValida && _SolicitacaoDataHoraAte != DateTime.MinValue)
+                if (dataValida && solicitacaoDataHoraAte != DateTime.MinValue)
                 {
                     strFilter.Append("SolicitacaoDataHora <= ? AND ");
-                    filterParams.Add(_SolicitacaoDataHoraAte);
+                    filterParams.Add(solicitacaoDataHoraAte);
                 }
             }
 
             if (!String.IsNullOrEmpty(RespostaDataHoraDe))
             {
-                DateTime _respostaDataHoraDe;
-                DateTime.TryParse(RespostaDataHoraDe, out _respostaDataHoraDe);
+                DateTime respostaDataHoraDe;
+                DateTime.TryParse(RespostaDataHoraDe, out respostaDataHoraDe);
 
-                if (_respostaDataHoraDe != DateTime.MinValue)
+                if (respostaDataHoraDe != DateTime.MinValue)
                 {
                     strFilter.Append("RespostaDataHora >= ? AND ");
-                    filterParams.Add(_respostaDataHoraDe);
+                    filterParams.Add(respostaDataHoraDe);
                 }
 
             }
             if (!String.IsNullOrEmpty(RespostaDataHoraAte))
             {
-                DateTime _respostaDataHoraAte;
-                DateTime.TryParse(RespostaDataHoraAte, out _respostaDataHoraAte);
-                if (_respostaDataHoraAte != DateTime.MinValue)
+                DateTime respostaDataHoraAte;
+                DateTime.TryParse(RespostaDataHoraAte, out respostaDataHoraAte);
+                if (respostaDataHoraAte != DateTime.MinValue)
                 {
                     strFilter.Append("RespostaDataHora <= ? AND ");
-                    filterParams.Add(_respostaDataHoraAte);
+                    filterParams.Add(respostaDataHoraAte);
                 }
 
             }
@@ -587,49 +587,49 @@ namespace PrincipalLibrary.SqlLog
 
             if (!String.IsNullOrEmpty(ComandoSolicitacaoDataHoraDe))
             {
-                DateTime _comandoSolicitacaoDataHoraDe = DateTime.MinValue;
-                DateTime.TryParse(ComandoSolicitacaoDataHoraDe, out _comandoSolicitacaoDataHoraDe);
+                DateTime comandoSolicitacaoDataHoraDe = DateTime.MinValue;
+                DateTime.TryParse(ComandoSolicitacaoDataHoraDe, out comandoSolicitacaoDataHoraDe);
 
-                if (_comandoSolicitacaoDataHoraDe != DateTime.MinValue)
+                if (comandoSolicitacaoDataHoraDe != DateTime.MinValue)
                 {
                     strFilter.Append("ComandoSolicitacaoDataHora >= ? AND ");
-                    filterParams.Add(_comandoSolicitacaoDataHoraDe);
+                    filterParams.Add(comandoSolicitacaoDataHoraDe);
                 }
 
             }
 
             if (!String.IsNullOrEmpty(ComandoSolicitacaoDataHoraAte))
             {
-                DateTime _comandoSolicitacaoDataHoraAte = DateTime.MinValue;
-                DateTime.TryParse(ComandoSolicitacaoDataHoraAte, out _comandoSolicitacaoDataHoraAte);
+                DateTime comandoSolicitacaoDataHoraAte = DateTime.MinValue;
+                DateTime.TryParse(ComandoSolicitacaoDataHoraAte, out comandoSolicitacaoDataHoraAte);
 
-                if (_comandoSolicitacaoDataHoraAte != DateTime.MinValue)
+                if (comandoSolicitacaoDataHoraAte != DateTime.MinValue)
                 {
                     strFilter.Append("ComandoSolicitacaoDataHora <= ? AND ");
-                    filterParams.Add(_comandoSolicitacaoDataHoraAte);
+                    filterParams.Add(comandoSolicitacaoDataHoraAte);
                 }
 
             }
             if (!String.IsNullOrEmpty(ComandoRespostaDataHoraDe))
             {
-                DateTime _comandoRespostaDataHoraDe = DateTime.MinValue;
-                DateTime.TryParse(ComandoRespostaDataHoraDe, out _comandoRespostaDataHoraDe);
-                if (_comandoRespostaDataHoraDe != DateTime.MinValue)
+                DateTime comandoRespostaDataHoraDe = DateTime.MinValue;
+                DateTime.TryParse(ComandoRespostaDataHoraDe, out comandoRespostaDataHoraDe);
+                if (comandoRespostaDataHoraDe != DateTime.MinValue)
                 {
                     strFilter.Append("ComandoRespostaDataHora >= ? AND ");
-                    filterParams.Add(_comandoRespostaDataHoraDe);
+                    filterParams.Add(comandoRespostaDataHoraDe);
                 }
 
             }
             if (!String.IsNullOrEmpty(ComandoRespostaDataHoraAte))
             {
-                DateTime _comandoRespostaDataHoraAte = DateTime.MinValue;
-                DateTime.TryParse(ComandoRespostaDataHoraAte, out _comandoRespostaDataHoraAte);
+                DateTime comandoRespostaDataHoraAte = DateTime.MinValue;
+                DateTime.TryParse(ComandoRespostaDataHoraAte, out comandoRespostaDataHoraAte);
 
-                if (_comandoRespostaDataHoraAte != DateTime.MinValue)
+                if (comandoRespostaDataHoraAte != DateTime.MinValue)
                 {
                     strFilter.Append("ComandoRespostaDataHora <= ? AND ");
-                    filterParams.Add(_comandoRespostaDataHoraAte);
+                    filterParams.Add(comandoRespostaDataHoraAte);
                 }
 
             }
