@@ -302,69 +302,69 @@ namespace PrincipalLibrary.RelatoriosLogs
 			    filter.Append(string.Format("Servico LIKE '%{0}%' AND ", FilterParser.Parse(_servico)));
 			if(!string.IsNullOrEmpty(_solicitacaoDe))
 			{
-			    DateTime minValue = DateTime.MinValue;
-			    DateTime.TryParse(_solicitacaoDe, out minValue);
-			    if (minValue != DateTime.MinValue)
-			         filter.Append(string.Format("Solicitacao >= '{0}' AND ", minValue.ToString("s")));
+			    DateTime dataInicial = DateTime.MinValue;
+			    DateTime.TryParse(_solicitacaoDe, out dataInicial);
+			    if (dataInicial != DateTime.MinValue)
+			         filter.Append(string.Format("Solicitacao >= '{0}' AND ", dataInicial.ToString("s")));
 			}
 			if(!string.IsNullOrEmpty(_solicitacaoAte))
 			{
-			    DateTime minValue = DateTime.MinValue;
-			    if (DateTime.TryParse(_solicitacaoAte, out minValue))
-			          minValue = minValue.AddDays(1);
-			    if (minValue != DateTime.MinValue)
-			         filter.Append(string.Format("Solicitacao < '{0}' AND ", minValue.ToString("s")));
+			    DateTime dataFinal = DateTime.MinValue;
+			    if (DateTime.TryParse(_solicitacaoAte, out dataFinal))
+			          dataFinal = dataFinal.AddDays(1);
+			    if (dataFinal != DateTime.MinValue)
+			         filter.Append(string.Format("Solicitacao < '{0}' AND ", dataFinal.ToString("s")));
 			}
 			if(!string.IsNullOrEmpty(_solicitacaoDataHoraDe))
 			{
                 _solicitacaoDataHoraAte = _solicitacaoDataHoraDe;
 
-				DateTime minValue = DateTime.MinValue;
-				DateTime.TryParse(_solicitacaoDataHoraDe, out minValue);
+				DateTime dataInicial = DateTime.MinValue;
+				DateTime.TryParse(_solicitacaoDataHoraDe, out dataInicial);
 
 				if (!_horaInicial.Equals("00:00:00"))
 				{
-                    _solicitacaoDataHoraDe = minValue.ToString("dd/MM/yyyy") + " " + HoraInicial.ToString();
-				    DateTime.TryParse(_solicitacaoDataHoraDe, out minValue);
+                    _solicitacaoDataHoraDe = dataInicial.ToString("dd/MM/yyyy") + " " + HoraInicial.ToString();
+				    DateTime.TryParse(_solicitacaoDataHoraDe, out dataInicial);
 				}
 
-				if (minValue != DateTime.MinValue)
-				    filter.Append(string.Format("Solicitacao >= '{0}' AND ", minValue.ToString("s")));
+				if (dataInicial != DateTime.MinValue)
+				    filter.Append(string.Format("Solicitacao >= '{0}' AND ", dataInicial.ToString("s")));
 			}
 			if(!string.IsNullOrEmpty(_solicitacaoDataHoraAte))
 			{
-			    DateTime minValue = DateTime.MinValue;
-				bool dataValida = DateTime.TryParse(_solicitacaoDataHoraAte, out minValue);
+			    DateTime dataFinal = DateTime.MinValue;
+				bool dataValida = DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);
 
-				var maxValue = minValue.Date;
-					maxValue = maxValue.AddDays(1);
-					minValue = maxValue.AddSeconds(-1);
+				var diaSeguinte = dataFinal.Date;
+					diaSeguinte = diaSeguinte.AddDays(1);
+					dataFinal = diaSeguinte.AddSeconds(-1);
 
 				if (!_horaFinal.Equals("00:00:00"))
 				{
-					_solicitacaoDataHoraAte = minValue.ToString("dd/MM/yyyy") + " " + HoraFinal.ToString();
-                    DateTime.TryParse(_solicitacaoDataHoraAte, out minValue);
+					_solicitacaoDataHoraAte = dataFinal.ToString("dd/MM/yyyy") + " " + HoraFinal.ToString();
+                    DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);
 				}
 				
-			    if (dataValida && minValue != DateTime.MinValue)
-			         filter.Append(string.Format("Solicitacao <= '{0}' AND ", minValue.ToString("s")));
+			    if (dataValida && dataFinal != DateTime.MinValue)
+			         filter.Append(string.Format("Solicitacao <= '{0}' AND ", dataFinal.ToString("s")));
 			}
 			if(!string.IsNullOrEmpty(_usuarioLogin))
 			    filter.Append(string.Format("UsuarioLogin LIKE '%{0}%' AND ", FilterParser.Parse(_usuarioLogin)));
 			if(!string.IsNullOrEmpty(_respostaDe))
 			{
-			    DateTime minValue = DateTime.MinValue;
-			    DateTime.TryParse(_respostaDe, out minValue);
-			    if (minValue != DateTime.MinValue)
-			         filter.Append(string.Format("Resposta >= '{0}' AND ", minValue.ToString("s")));
+			    DateTime dataInicial = DateTime.MinValue;
+			    DateTime.TryParse(_respostaDe, out dataInicial);
+			    if (dataInicial != DateTime.MinValue)
+			         filter.Append(string.Format("Resposta >= '{0}' AND ", dataInicial.ToString("s")));
 			}
 			if(!string.IsNullOrEmpty(_respostaAte))
 			{
-			    DateTime minValue = DateTime.MinValue;
-			    if (DateTime.TryParse(_respostaAte, out minValue))
-			          minValue = minValue.AddDays(1);
-			    if (minValue != DateTime.MinValue)
-			         filter.Append(string.Format("Resposta < '{0}' AND ", minValue.ToString("s")));
+			    DateTime dataFinal = DateTime.MinValue;
+			    if (DateTime.TryParse(_respostaAte, out dataFinal))
+			          dataFinal = dataFinal.AddDays(1);
+			    if (dataFinal != DateTime.MinValue)
+			         filter.Append(string.Format("Resposta < '{0}' AND ", dataFinal.ToString("s")));
 			}
 			if(!string.IsNullOrEmpty(_tempoProcessamento))
 			    filter.Append(string.Format("TempoProcessamento LIKE '{0}' AND ", FilterParser.Parse(_tempoProcessamento)));

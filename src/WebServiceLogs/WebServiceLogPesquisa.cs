@@ -752,9 +752,9 @@ namespace PrincipalLibrary.WebServiceLogs
                 DateTime dataFinal = DateTime.MinValue;
                 bool dataValida = DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);
 
-                DateTime add = dataFinal.Date;
-                add = add.AddDays(1);
-                dataFinal = add.AddSeconds(-1);
+                DateTime diaSeguinte = dataFinal.Date;
+                diaSeguinte = diaSeguinte.AddDays(1);
+                dataFinal = diaSeguinte.AddSeconds(-1);
                 
                 if (!_horaFinal.Equals("00:00:00"))
                 {
