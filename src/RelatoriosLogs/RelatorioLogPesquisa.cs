@@ -293,7 +293,6 @@ namespace PrincipalLibrary.RelatoriosLogs
 	
 		public string GetFilter()
 		{
-			CultureInfo ci = new CultureInfo("en-US");
 			StringBuilder filter = new StringBuilder();
 	
 			if(_id != Guid.Empty)

@@ -725,8 +725,6 @@ namespace PrincipalLibrary.WebServiceLogs
 
         public string GetFilter()
         {
-            IFormatProvider culture = new CultureInfo("en-US", true);
-
             System.Text.StringBuilder str = new System.Text.StringBuilder();
 
             #region Solicitacao DataHoraSolicitacao DateRange
