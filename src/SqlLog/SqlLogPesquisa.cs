@@ -416,7 +416,7 @@ namespace PrincipalLibrary.SqlLog
                 {
                     // This writes into the backing field, so after GetFilter runs,
                     // SolicitacaoDataHoraDe also holds the combined date and hour.
-                    _solicitacaoDataHoraDe = solicitacaoDataHoraDe.ToString("dd/MM/yyyy") + " " + HoraInicial.ToString();
+                    _solicitacaoDataHoraDe = solicitacaoDataHoraDe.ToString("dd/MM/yyyy") + " " + HoraInicial;
                     DateTime.TryParse(_solicitacaoDataHoraDe, out solicitacaoDataHoraDe);
                 }
                 // A failed TryParse leaves DateTime.MinValue, and then no clause or value is
@@ -436,7 +436,7 @@ namespace PrincipalLibrary.SqlLog
                 {
                     // Like the start bound, this writes the combined text back into the field,
                     // here _solicitacaoDataHoraAte.
-                    _solicitacaoDataHoraAte = solicitacaoDataHoraAte.ToString("dd/MM/yyyy") + " " + HoraFinal.ToString();
+                    _solicitacaoDataHoraAte = solicitacaoDataHoraAte.ToString("dd/MM/yyyy") + " " + HoraFinal;
                     DateTime.TryParse(_solicitacaoDataHoraAte, out solicitacaoDataHoraAte);
                 }
 

@@ -736,7 +736,7 @@ namespace PrincipalLibrary.WebServiceLogs
 
                 if(!_horaInicial.Equals("00:00:00"))
                 {
-                    _solicitacaoDataHoraDe = dataInicial.ToString("dd/MM/yyyy") + " " + HoraInicial.ToString();
+                    _solicitacaoDataHoraDe = dataInicial.ToString("dd/MM/yyyy") + " " + HoraInicial;
                     DateTime.TryParse(_solicitacaoDataHoraDe, out dataInicial);
                 }
                 
@@ -756,7 +756,7 @@ namespace PrincipalLibrary.WebServiceLogs
                 
                 if (!_horaFinal.Equals("00:00:00"))
                 {
-                    _solicitacaoDataHoraAte = dataFinal.ToString("dd/MM/yyyy") + " " + HoraFinal.ToString();
+                    _solicitacaoDataHoraAte = dataFinal.ToString("dd/MM/yyyy") + " " + HoraFinal;
                     DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);
                 }
 

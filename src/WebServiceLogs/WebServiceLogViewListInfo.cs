@@ -156,7 +156,7 @@ namespace PrincipalLibrary.WebServiceLogs
                 {
                   if (criteria.RetrieveTotalRowCount)
                   {
-                    _totalRowCount = _totalRowCount + GetCount(criteria.BancoNome, criteria.Filter, cn.ConnectionString.ToString());
+                    _totalRowCount = _totalRowCount + GetCount(criteria.BancoNome, criteria.Filter, cn.ConnectionString);
                   }
                 }
                 else
