@@ -584,7 +584,7 @@ namespace PrincipalLibrary.Historicos
                 List<Historico> historicoList = new List<Historico>();
 
                 // As in the other base class, the rows are built from the last property to the
-                // first and share the timestamp taken at 522.
+                // first and share the timestamp taken before the loop.
                 for (int i = historyLogProperties.Length - 1; i >= 0; i--)
                 {
                     Historico historico = Historico.New();
@@ -665,7 +665,7 @@ namespace PrincipalLibrary.Historicos
                 config.PrimaryKeyColumnName = "Id";
                 config.TableName = "Historicos";
 
-                // This works the same way as the bulk path at 401. The copy runs in the
+                // This works the same way as the bulk path of the other base class. The copy runs in the
                 // background, any exception stays inside the task, and the first history
                 // connection is used.
                 Task.Factory.StartNew(() =>
@@ -1160,7 +1160,7 @@ namespace PrincipalLibrary.Historicos
         private HistoricoPesquisa(Guid gruposGerenciaisId)
         {
             // Searches created through New start already filtered by this group. Guid.Empty adds
-            // no group condition at 1165.
+            // no group condition in GetFilter.
             _principal_GruposGerenciais_Id = gruposGerenciaisId;
         }
 
@@ -1179,34 +1179,34 @@ namespace PrincipalLibrary.Historicos
             //RegistroDataHora
             if (!string.IsNullOrEmpty(this._registroDataHoraDe))
             {
-                DateTime RegistroDataHoraDe = DateTime.MinValue;
+                DateTime registroDataHoraDe = DateTime.MinValue;
                 // A lower bound that fails to parse leaves MinValue, and the condition is then
                 // skipped rather than raising an error.
-                DateTime.TryParse(this._registroDataHoraDe, out RegistroDataHoraDe);
+                DateTime.TryParse(this._registroDataHoraDe, out registroDataHoraDe);
 
-                if (RegistroDataHoraDe != DateTime.MinValue)
+                if (registroDataHoraDe != DateTime.MinValue)
                 {
                     // The "s" format gives a sortable ISO 8601 text without a time zone, for
                     // comparison against the stored column.
-                    sb.Append(string.Format("RegistroDataHora >= '{0}' AND ", RegistroDataHoraDe.ToString("s")));
+                    sb.Append(string.Format("RegistroDataHora >= '{0}' AND ", registroDataHoraDe.ToString("s")));
                 }
             }
             if (!string.IsNullOrEmpty(this._registroDataHoraAte))
             {
-                DateTime DataVencimentoAte = DateTime.MinValue;
+                DateTime registroDataHoraAte = DateTime.MinValue;
 
                 // The upper bound is made exclusive by moving it one day forward, so records from
                 // the whole entered day are included. For example, a value that parses to midnight
                 // of day D produces "RegistroDataHora < midnight of D+1". If the text does not
                 // parse, the value stays at MinValue and no upper bound is added.
-                if (DateTime.TryParse(this._registroDataHoraAte, out DataVencimentoAte))
+                if (DateTime.TryParse(this._registroDataHoraAte, out registroDataHoraAte))
                 {
-                    DataVencimentoAte = DataVencimentoAte.AddDays(1);
+                    registroDataHoraAte = registroDataHoraAte.AddDays(1);
                 }
 
-                if (DataVencimentoAte != DateTime.MinValue)
+                if (registroDataHoraAte != DateTime.MinValue)
                 {
-                    sb.Append(string.Format("RegistroDataHora < '{0}' AND ", DataVencimentoAte.ToString("s")));
+                    sb.Append(string.Format("RegistroDataHora < '{0}' AND ", registroDataHoraAte.ToString("s")));
                 }
             }
 
@@ -1224,7 +1224,7 @@ namespace PrincipalLibrary.Historicos
             if (_objetoArray != null && _objetoArray.Length > 0)
             {
                 // A single object name uses equality. Several names are joined into an IN list,
-                // and the trailing comma is removed at 1148. For example, {"A","B"} gives "Objeto
+                // and the trailing comma is removed below. For example, {"A","B"} gives "Objeto
                 // IN ('A','B')".
                 if (_objetoArray.Length == 1)
                 {
@@ -1356,16 +1356,16 @@ namespace PrincipalLibrary.Historicos
 
             // Without any filter the result is empty text. The two trim checks below are skipped
             // then, so Substring is never called on a string shorter than five characters.
-            string objetoString = sb.ToString();
+            string filter = sb.ToString();
 
 
             // The builder always ends with either " AND " from the last single-field condition or
             // ")" from the generic group. Only the first case is handled here, by cutting the last
             // five characters. For example, "Usuario LIKE '%x%' AND " becomes "Usuario LIKE
             // '%x%'".
-            if (objetoString != string.Empty && objetoString.Substring(objetoString.Length - 5, 5) == " AND ")
+            if (filter != string.Empty && filter.Substring(filter.Length - 5, 5) == " AND ")
             {
-                objetoString = objetoString.Remove(objetoString.Length - 5, 5);
+                filter = filter.Remove(filter.Length - 5, 5);
             }
 
             // When the generic group was appended, the text ends in " OR )". Removing four
@@ -1373,16 +1373,16 @@ namespace PrincipalLibrary.Historicos
             // parenthesis, so "(... OR VersaoAplicacao LIKE '%x%' OR )" becomes "(... OR
             // VersaoAplicacao LIKE '%x%')". The earlier conditions keep their trailing " AND ",
             // which now joins them to the group.
-            if (objetoString != string.Empty && objetoString.Substring(objetoString.Length - 5, 5) == " OR )")
+            if (filter != string.Empty && filter.Substring(filter.Length - 5, 5) == " OR )")
             {
-                objetoString = objetoString.Remove(objetoString.Length - 5, 4);
+                filter = filter.Remove(filter.Length - 5, 4);
             }
 
 
 
             // The built text is cached in _filter, so the Filter property returns the result of
             // the last GetFilter call. Before the first call it is empty.
-            _filter = objetoString;
+            _filter = filter;
             return _filter;
         }
 

@@ -725,8 +725,6 @@ namespace PrincipalLibrary.WebServiceLogs
 
         public string GetFilter()
         {
-            IFormatProvider culture = new CultureInfo("en-US", true);
-
             System.Text.StringBuilder str = new System.Text.StringBuilder();
 
             #region Solicitacao DataHoraSolicitacao DateRange
@@ -738,7 +736,7 @@ namespace PrincipalLibrary.WebServiceLogs
 
                 if(!_horaInicial.Equals("00:00:00"))
                 {
-                    _solicitacaoDataHoraDe = dataInicial.ToString("dd/MM/yyyy") + " " + HoraInicial.ToString();
+                    _solicitacaoDataHoraDe = dataInicial.ToString("dd/MM/yyyy") + " " + HoraInicial;
                     DateTime.TryParse(_solicitacaoDataHoraDe, out dataInicial);
                 }
                 
@@ -752,13 +750,13 @@ namespace PrincipalLibrary.WebServiceLogs
                 DateTime dataFinal = DateTime.MinValue;
                 bool dataValida = DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);
 
-                DateTime add = dataFinal.Date;
-                add = add.AddDays(1);
-                dataFinal = add.AddSeconds(-1);
+                DateTime diaSeguinte = dataFinal.Date;
+                diaSeguinte = diaSeguinte.AddDays(1);
+                dataFinal = diaSeguinte.AddSeconds(-1);
                 
                 if (!_horaFinal.Equals("00:00:00"))
                 {
-                    _solicitacaoDataHoraAte = dataFinal.ToString("dd/MM/yyyy") + " " + HoraFinal.ToString();
+                    _solicitacaoDataHoraAte = dataFinal.ToString("dd/MM/yyyy") + " " + HoraFinal;
                     DateTime.TryParse(_solicitacaoDataHoraAte, out dataFinal);
                 }
 
