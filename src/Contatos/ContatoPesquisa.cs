@@ -1073,7 +1073,6 @@ namespace PrincipalLibrary.Contatos
       public string GetFilter()
       {
 
-        CultureInfo info = new CultureInfo("en-US");
         // Each criterion is appended with a trailing " AND " so that any subset can be
         // concatenated. The excess tail is trimmed once at the end, instead of tracking which
         // clause comes first.

@@ -94,7 +94,6 @@ namespace PrincipalLibrary.ContatosTipos
         #region Data Access
         public string GetFilter()
         {
-            System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("en-US");
             StringBuilder clausulaWhere = new StringBuilder();
             if (!string.IsNullOrEmpty(_codigo))
                 clausulaWhere.Append(string.Format("Codigo LIKE '%{0}%' AND ", FilterParser.Parse(_codigo)));

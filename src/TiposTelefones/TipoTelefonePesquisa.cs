@@ -177,8 +177,6 @@ namespace PrincipalLibrary.TiposTelefones
 
         public String GetFilter()
         {
-            CultureInfo myCultureInfo = new CultureInfo("en-US");
-
             StringBuilder stbFilter = new StringBuilder();
 
             if (_id != Guid.Empty)

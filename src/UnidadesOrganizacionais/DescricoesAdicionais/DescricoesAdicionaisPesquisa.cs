@@ -180,7 +180,6 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.DescricoesAdicionais
 
         public string GetFilter()
         {
-            CultureInfo culture = new CultureInfo("en-US");
             StringBuilder whereClause = new StringBuilder();
 
             if(_iD != Guid.Empty)

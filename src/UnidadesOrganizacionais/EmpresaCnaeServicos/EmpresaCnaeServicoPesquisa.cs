@@ -257,7 +257,6 @@ namespace PrincipalLibrary.UnidadesOrganizacionais.EmpresaCnaeServicos
         /// <returns>Filtro gerado.</returns>
         public string GetFilter()
         {
-            CultureInfo en = new CultureInfo("en-US");
             StringBuilder sbFilter = new StringBuilder();
 
             if (_id != Guid.Empty)
